@@ -1,0 +1,150 @@
+using UnityEngine;
+using System;
+using System.IO;
+
+/// <summary>
+/// Base class for data saved in PlayerPrefs as three keys: label + ".version", ".body" (a Base64
+/// binary body) and ".crc".
+/// </summary>
+public class SaveBaseData
+{
+	// セーブのキー
+	private const string SAVE_KEY_VERSION = ".version";
+	private const string SAVE_KEY_BODY    = ".body";
+	private const string SAVE_KEY_CRC     = ".crc";
+
+	// ラベル
+	protected string label = string.Empty;
+
+	// バージョン
+	protected string version = string.Empty;
+
+	// コンストラクタ
+	protected SaveBaseData()
+	{
+		// This runs before the subclass constructor body, so overrides must not depend on state
+		// that the subclass constructor sets.
+		OnInit();
+	}
+
+	// 初期化処理
+	protected virtual void OnInit()
+	{
+	}
+
+	// デフォルトの設定
+	protected virtual void OnSetDefault()
+	{
+	}
+
+	// 書き込み処理
+	protected virtual void OnWrite(BinaryWriter w)
+	{
+	}
+
+	// 読み込み処理
+	protected virtual void OnRead(BinaryReader r ,string readVersion)
+	{
+	}
+
+	// ロード
+	public void Load()
+	{
+		// ラベルが空の場合エラー
+		if (string.IsNullOrEmpty(label) || string.IsNullOrEmpty(label))
+		{
+			if (Debug.isDebugBuild)
+			{
+				DebugProgressInfo.instance.AppendLine("[Load] error label:" + label + " version:" + version, true);
+			}
+			return;
+		}
+
+		// Example: for the label "PURCHASE_RECORD_MANAGER", the body is stored under
+		// "PURCHASE_RECORD_MANAGER.body". A missing key reads as an empty string.
+		string loadVersion = PlayerPrefs.GetString(label + SAVE_KEY_VERSION);
+		string loadBody = PlayerPrefs.GetString(label + SAVE_KEY_BODY);
+		string loadCRC = PlayerPrefs.GetString(label + SAVE_KEY_CRC);
+
+		//-------------------------------------------------
+		// 保存データがない場合は初期設定
+		if (string.IsNullOrEmpty(loadVersion) && string.IsNullOrEmpty(loadBody) && string.IsNullOrEmpty(loadCRC))
+		{
+			if (Debug.isDebugBuild)
+			{
+				DebugProgressInfo.instance.AppendLine("[Load] OnSetDefault label:" + label + " version:" + version, true);
+			}
+			OnSetDefault();
+			Save();
+			return;
+		}
+
+		//-------------------------------------------------
+		// バイナリ化
+		byte[] loadBodyBinary = Convert.FromBase64String(loadBody);
+
+		// CRCチェック
+		if (CRC32.getCRC(loadBodyBinary) != long.Parse(loadCRC))
+		{
+			if (Debug.isDebugBuild)
+			{
+				DebugProgressInfo.instance.AppendLine("[Load] crc error label:" + label + " version:" + version, true);
+			}
+			OnSetDefault();
+			Save();
+			return;
+		}
+
+		//-------------------------------------------------
+		// 読み込み
+		using (MemoryStream ms = new MemoryStream(loadBodyBinary))
+		{
+			using (BinaryReader r = new BinaryReader(ms))
+			{
+				// The stored version is passed in so that OnRead can parse older layouts.
+				OnRead(r, loadVersion);
+			}
+		}
+
+		//-------------------------------------------------
+		// バージョン違いは新しいバージョンでSAVE
+		if (this.version != loadVersion)
+		{
+			Save();
+		}
+	}
+
+	// セーブ
+	public void Save()
+	{
+		if (string.IsNullOrEmpty(label) || string.IsNullOrEmpty(label))
+		{
+			if (Debug.isDebugBuild)
+			{
+				DebugProgressInfo.instance.AppendLine("[Save] error label:" + label + " version:" + version, true);
+			}
+			return;
+		}
+
+		using (MemoryStream ms = new MemoryStream())
+		{
+			using (BinaryWriter w = new BinaryWriter(ms))
+			{
+				// The body is built in full before any key is written, so an exception in OnWrite
+				// leaves the previous save untouched.
+				OnWrite(w);
+
+				// バイナリ化
+				byte[] saveBodyBinary = ms.ToArray();
+				string body = Convert.ToBase64String(saveBodyBinary);
+
+				PlayerPrefs.SetString(label + SAVE_KEY_VERSION, version);
+				PlayerPrefs.SetString(label + SAVE_KEY_BODY, body);
+				// The checksum is computed over the raw bytes, not the Base64 text, and matches
+				// the check that Load performs.
+				PlayerPrefs.SetString(label + SAVE_KEY_CRC, CRC32.getCRC(saveBodyBinary).ToString());
+				PlayerPrefs.Save();
+			}
+		}
+	}
+}
