@@ -605,7 +605,7 @@ public class BootController : MonoBehaviour {
 			// A finished win sends result 5. A loss or unknown result in the room sends 4, plus
 			// the opponent id unless it is empty or "-2". A match still in battle sends 4 with no
 			// opponent.
-			if( inRoomData.resultType == Constants.BattleResultType.WIN ){//正常に勝利してルームに入っていた場合
+			if( inRoomData.resultType == Constants.GameResultType.WIN ){//正常に勝利してルームに入っていた場合
 				connector.SetTypeFormData( "result", 5 );
 			}else{
 				connector.SetTypeFormData( "result", 4 );

@@ -87,7 +87,7 @@ public class BootLifeViewer : MonoBehaviour
         // LIFE初期非表示
         lifeViewer.gameObject.SetActive(false);
 
-        dialog.Show();
+        dialog.Show(0.3f);
 
         yield return new WaitForSeconds(0.3f);
 
@@ -135,7 +135,7 @@ public class BootLifeViewer : MonoBehaviour
         // LIFE非表示
         lifeViewer.gameObject.SetActive(false);
 
-        dialog.Hide();
+        dialog.Hide(0.3f);
 
         yield return new WaitForSeconds(0.3f);
 

@@ -304,9 +304,10 @@ public class ConnectObject : MonoBehaviour {
 			yield return new WaitForSeconds(delay);
 		}
 
-		// The endpoint path comes from CONNECT_TYPE_DATA. NONE has no entry, so a connect with
-		// type NONE throws KeyNotFoundException.
-		string url = "https://app.game-server.example/" + CONNECT_TYPE_DATA[connectType].typeAction;
+		// The address is Constants.CONNECT_URL_BASE and the endpoint path comes from
+		// CONNECT_TYPE_DATA. NONE has no entry, so a connect with type NONE throws
+		// KeyNotFoundException.
+		string url = Constants.CONNECT_URL_BASE + CONNECT_TYPE_DATA[connectType].typeAction;
 
 		WWWForm form = CreateForm();
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using QuavaNia;
 
 /// <summary>
 /// ローカル通信Stub
@@ -88,7 +87,7 @@ public class DebugServerStub
         {
             // A COM win subtracts its points and any other winner adds them. For example, rounds
             // won by COM for 3 and by the player for 5 give +2. An empty list gives 0.
-            addMon += (roundData.winPlayerType == PlayerType.COM ? -roundData.winPoint : roundData.winPoint);
+            addMon += (roundData.winPlayerType == GameController.PlayerType.ENEMY ? -roundData.winPoint : roundData.winPoint);
         }
 
         // デバック時に、通信結果を表示する

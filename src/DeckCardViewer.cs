@@ -15,7 +15,7 @@ public class DeckCardViewer : MonoBehaviour {
     /// positions in a different order.
     /// </summary>
     private Dictionary<GameController.PlayerType, List<List<int>>> PLAYER_HANS_INDEX = new Dictionary <GameController.PlayerType, List<List<int>>> {
-        {GameController.PlayerType.SELF , new List<List<int>> {
+        {GameController.PlayerType.MY , new List<List<int>> {
             new List<int> () { 4, 6, 7, 16, 5, 17, 18, 19 },
             new List<int> () { 16, 5, 18, 6, 19, 7, 17, 4 },
             new List<int> () { 16, 7, 4, 17, 5, 18, 19, 6 },

@@ -170,7 +170,7 @@ public class FriendInvitaDialog : MonoBehaviour {
     backButton.transform.localPosition = Vector3.down * 135.0f;
 
     dialog = CommonNGUIDialog.CreateObject(gameObject, true);
-    dialog.Init(cached: false, bgAlpha: 0.8f);
+    dialog.Init(createDefaultLabelFlg: false, alphaLimit: 0.8f);
     dialog.AddLabel("msg", msgLabel);
     dialog.AddButton("back", backButton);
 

@@ -920,7 +920,7 @@ public class FriendLobbyController : MonoBehaviour, FriendLobbyEvent.FriendLobby
         if (PhotonNetwork.insideLobby)
         {
             PhotonConnectManager pcm = RPCManager.instance.pcm;
-            yield return StartCoroutine(pcm.DisconnectCoroutine());
+            yield return StartCoroutine(pcm.DisconnectCoroutine(null));
         }
         SoundManager.instance.StopBgm(DIALOG_ANIMETION_TIME);
 
@@ -1237,7 +1237,7 @@ public class FriendLobbyController : MonoBehaviour, FriendLobbyEvent.FriendLobby
             });
             PhotonGameManager.SetPermitionUserId(cp, permissionUserId);
         }
-        RoomOptions options = PhotonConnectManager.CreateRoomOption(cp);
+        RoomOptions options = PhotonConnectManager.CreateRoomOption(cp, 2);
 
         yield return StartCoroutine(pcm.CreateRoom(roomName, options, (ret) =>
         {

@@ -91,17 +91,17 @@ public class FriendMyInfoViewer : MonoBehaviour {
     userIcon.Init(data.userId, NGUIUserIcon.FrameType.NORMAL);
     userIcon.transform.localPosition = ICON_POS;
 
-    userNameLabel = CommonNGUILabel.CreateObject(gameObject, cached: true);
+    userNameLabel = CommonNGUILabel.CreateObject(gameObject, activeFlg: true);
     userNameLabel.SetParam(NAME_LABEL_PARAM);
     userNameLabel.SetParam(CommonNGUILabel.ParamType.TEXT, data.userName);
 
-    userFriendCode = CommonNGUILabel.CreateObject(gameObject, cached: true);
+    userFriendCode = CommonNGUILabel.CreateObject(gameObject, activeFlg: true);
     userFriendCode.SetParam(FRIEND_CODE_LABEL_PARAM);
     // The ID panel shows the friend code through FriendData.ConvertViewCode, while the invite
     // dialog puts data.friendCode into its texts as it stands.
     userFriendCode.SetParam(CommonNGUILabel.ParamType.TEXT, FriendData.ConvertViewCode(data.friendCode));
 
-    invitaButton = CommonNGUIButton.CreateObject(gameObject, cached: true);
+    invitaButton = CommonNGUIButton.CreateObject(gameObject, activeFlg: true);
     invitaButton.SetLabel(CommonNGUIButton.ImageIndex.SYOUTAI);
     invitaButton.SetClickAction(onInvitaAction);
     invitaButton.transform.localPosition = INVITA_BUTTON_POS;

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Message;
 
 /// <summary>
 /// Dialog that shows one found player with request, block and back buttons. Call Init once before

@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using System.IO;
-using EXE;
 
 /// <summary>
 /// Keeps two per-user flag maps on the device: reserve entries (false until the user is marked) and

@@ -1,8 +1,7 @@
 using UnityEngine;
-using Constants;
+using static Constants;
 using System.Collections.Generic;
 using System;
-using Zensatra.Util;
 using Zensatra.Ad;
 
 public partial class GameController : Photon.MonoBehaviour, GameInputManager.InputEventListner

@@ -2,9 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System;
 using System.Collections.Generic;
-using NGUIPractice;
-using Holoville.HOTween;
-using Holoville.HOTween.Core;
 using ExitGames.Client.Photon;
 
 public partial class GameController : Photon.MonoBehaviour, GameInputManager.InputEventListner

@@ -669,7 +669,7 @@ public partial class GameController : Photon.MonoBehaviour , GameInputManager.In
 		if(cancelFlg){
 			fieldCardViewer.ClearMatchingFieldCard();
 			StartCoroutine(selectCardActionViewer.HideHandAction());
-			StartCoroutine(stampButtonViewer.Show(0.3f));
+			StartCoroutine(stampButtonViewer.Show(0.3f, true));
 		}
 	}
 	

@@ -130,7 +130,7 @@ public partial class GameController : Photon.MonoBehaviour, GameInputManager.Inp
 
 						StartCoroutine(selectCardActionViewer.HideHandAction());
 
-						StartCoroutine(stampButtonViewer.Show(0.3f, automatic:true));
+						StartCoroutine(stampButtonViewer.Show(0.3f, isPlayer:true));
 
 
 						//自分以外のClientへに行動した事を送信
@@ -202,7 +202,7 @@ public partial class GameController : Photon.MonoBehaviour, GameInputManager.Inp
 
 						StartCoroutine(selectCardActionViewer.HideDeckAction());
 
-						StartCoroutine(stampButtonViewer.Show(0.3f, automatic:true));
+						StartCoroutine(stampButtonViewer.Show(0.3f, isPlayer:true));
 
 
 

@@ -164,7 +164,7 @@ public class GameEffectManager : MonoBehaviour
     /// Returns null when the type or key has no entry. The object is hidden before it is shown
     /// again, so a replayed effect restarts instead of continuing from its last frame.
     /// </summary>
-    public GameObject PlayAnimetion(EffectType effectType, int typeKey, bool hiSpeed)
+    public GameObject PlayAnimetion(EffectType effectType, int typeKey = 0, bool hiSpeed = false)
     {
         var data = GetEffectData(effectType, typeKey);
         var effectObj = GetGameEffectObj(data);

@@ -46,7 +46,7 @@ public class GameResultData {
 		dicGameResultData[roundData.winPlayerType].koikoiNum += roundData.koikoiNum;
 
 		// 敗者
-		GameController.PlayerType otherType = (roundData.winPlayerType == GameController.PlayerType.MINE) ? GameController.PlayerType.RIVAL : GameController.PlayerType.MINE;
+		GameController.PlayerType otherType = (roundData.winPlayerType == GameController.PlayerType.MY) ? GameController.PlayerType.ENEMY : GameController.PlayerType.MY;
 
 		// 獲得文の数で勝敗判定
 		if (dicGameResultData[roundData.winPlayerType].getMonNum > dicGameResultData[otherType].getMonNum) {

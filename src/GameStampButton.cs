@@ -39,7 +39,7 @@ public class GameStampButton : MonoBehaviour {
         this.onClick = onClick;
         SetStampType(stampType);
 
-        if (stampType == StampData.StampType.CUSTOM) {
+        if (stampType == StampData.StampType.ON_OFF) {
             offSp = CommonNGUISprite.CreateObject(gameObject, true);
             offSp.Init("Stamp", "off");
             offSp.transform.localPosition = Vector3.down * 32;
@@ -80,7 +80,7 @@ public class GameStampButton : MonoBehaviour {
     /// </summary>
     public void SetOnOff(bool onFlg) {
         this.onFlg = onFlg;
-        if (stampType == StampData.StampType.CUSTOM) {
+        if (stampType == StampData.StampType.ON_OFF) {
             offSp.gameObject.SetActive(onFlg);
         } else {
             SetHitEnableOnFlg();
@@ -97,7 +97,7 @@ public class GameStampButton : MonoBehaviour {
     /// kept for the next SetOnOff.
     /// </summary>
     public void SetHitEnable(bool enabled) {
-        if (stampType == StampData.StampType.CUSTOM) {
+        if (stampType == StampData.StampType.ON_OFF) {
             hitEnable = enabled;
             var collider = gameObject.GetComponent<BoxCollider>();
             collider.enabled = enabled;

@@ -197,7 +197,7 @@ public class GameUserRecordContainer : MonoBehaviour
     }
 
     /// <summary>成績項目を成績で初期化</summary>
-    public void InitRecord(UIScrollView uiScrollView, string titleStr, RecordUnitType unitType , int val)
+    public void InitRecord(UIScrollView uiScrollView, string titleStr, RecordUnitType unitType , int val = 0)
     {
         type = Type.RECORD;
         this.recordUnitType = unitType;

@@ -210,6 +210,25 @@ public partial class HandCardViewer : MonoBehaviour
         return tween;
     }
 
+    /// <summary>
+    /// 手札の扇形の中でのカードの定位置と角度を求めます
+    /// </summary>
+    private void GetRestPosition(CardObject cardObj, ref Vector3 pos, ref float angle)
+    {
+        int index = cards.IndexOf(cardObj);
+        float center = (cards.Count - 1) * 0.5f;
+        float pitch = handCardPitchMax;
+        float anglePitch = handCardAnglePitch;
+        if (cards.Count > 1)
+        {
+            pitch = Mathf.Min(handCardPitchMax, handCardWidthMax / (cards.Count - 1));
+            anglePitch = Mathf.Min(handCardAnglePitch, handCardAngleMax / (cards.Count - 1));
+        }
+
+        angle = (center - index) * anglePitch;
+        pos = new Vector3((index - center) * pitch, -handCardOriginR * (1f - Mathf.Cos(angle * Mathf.Deg2Rad)), 0f);
+    }
+
     public void ChangeHitEnableAll(bool enable)
     {
         foreach (CardObject card in cards)

@@ -56,7 +56,7 @@ public class NGUIHasLifeViewer : MonoBehaviour
 	{
 		// ハートアイコン
 		this.lifeObj = CommonNGUILifeObj.CreateObject(this.gameObject);
-		this.lifeObj.Init(0);
+		this.lifeObj.Init(0, false);
 		this.lifeObj.transform.localPosition = LIFE_OBJ_POS;
 		this.lifeObj.transform.localScale = Vector3.one * 0.5f;
 		// スラッシュ

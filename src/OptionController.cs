@@ -639,20 +639,20 @@ public class OptionController : MonoBehaviour, OptionEventListner.EventListner
 			switch(connector.responseCode)
 			{
 				//引き継ぎに失敗
-				case ConnectObject.ResponseCode.ERROR_ALREADY_EXIST_USERDATA:
+				case ConnectObject.ResponseCode.ERROR_USED_INHERIT_CODE:
 					ShowMessageDialog("既に使用されているため\n正常に引き継げませんでした。");
 					break;
 				
-				case ConnectObject.ResponseCode.ERROR_ILLEGAL_USERDATA:
+				case ConnectObject.ResponseCode.ERROR_NONE_INHERIT_DATA:
 					ShowMessageDialog("存在しないコードが入力されたため\n正常に引き継げませんでした。");
 					break;
-				case ConnectObject.ResponseCode.ERROR_BAN:
+				case ConnectObject.ResponseCode.ERROR_NONE_INHERIT_USER:
 					ShowMessageDialog("該当するユーザーが居ないため\n正常に引き継げませんでした。");
 					break;
 				//バン
-				case ConnectObject.ResponseCode.ERROR_BAN_MESSAGE:
-				case ConnectObject.ResponseCode.ERROR_BAN_MESSAGE_DELETE:
-				case ConnectObject.ResponseCode.ERROR_BAN_MESSAGE_MESSAGE:
+				case ConnectObject.ResponseCode.ERROR_BAN_ACCOUNT_COMMON:
+				case ConnectObject.ResponseCode.ERROR_BAN_ACCOUNT_ICON:
+				case ConnectObject.ResponseCode.ERROR_BAN_ACCOUNT_NAME:
 					ChangeState(State.ERROR_CONNECT_BAN);
 					break;
 				//メンテ

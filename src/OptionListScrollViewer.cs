@@ -42,7 +42,7 @@ public class OptionListScrollViewer : MonoBehaviour {
 	/// </summary>
 	private static readonly List<ContainerData>	CONTAINER_DATA = new List<ContainerData>() {
 		// ユーザーアイコン.
-		new ContainerData(OptionListBaseContainer.Type.ICON_NAME, new Dictionary<object, System.Object> {
+		new ContainerData(OptionListBaseContainer.Type.USER_INFO, new Dictionary<object, System.Object> {
 			{ OptionListBaseContainer.BaseParamKey.HELP_INDEX, Constants.HelpIndex.OPTION_USER_INFO },
 			{ OptionListIconNameContainer.ParamKey.DELEGATE_ON_START_ICON, new OptionListIconNameContainer.DelegateOnStartIcon(OnExecStartUserIcon ) },
 			{ OptionListIconNameContainer.ParamKey.DELEGATE_ON_END_ICON, new OptionListIconNameContainer.DelegateOnEndIcon(OnExecEndUserIcon ) },

@@ -4,7 +4,6 @@ using System;
 
 using UnityEngine;
 
-using GameTypeInfo;
 
 /// <summary>
 /// Dialog told when the connection is lost; confirming returns the player to the Boot scene.

@@ -66,9 +66,9 @@ public class RPCManager : Photon.MonoBehaviour
 	{
 		if( pause )
 		{
-			// Exit delay is only requested while the connection state is not NONE; resuming always
+			// Exit delay is only requested while the connection state is not DISCONNECT; resuming always
 			// cancels it.
-			if(pcm.state != PhotonConnectManager.State.NONE)
+			if(pcm.state != PhotonConnectManager.State.DISCONNECT)
 			{
 				NativeUtilLib.ExitDelay(60.0f);
 			}

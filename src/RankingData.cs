@@ -1,6 +1,6 @@
 using System.Text;
 using System.Collections.Generic;
-using Constants;
+using static Constants;
 
 /// <summary>
 /// One leaderboard row, filled from a server reply that is split into size-prefixed blocks.

@@ -1,7 +1,7 @@
 using System.Text;
 using System.Collections.Generic;
 using UnityEngine;
-using Constants;
+using static Constants;
 
 /// <summary>
 /// This holds the player's own rank and the leaderboard list for each combination of category, type

@@ -1,4 +1,3 @@
-using CommonNGUI;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Constants;
+using static Constants;
 
 /// <summary>
 /// One row of the result list for another player: background, name caption, name, icon, and either

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Constants;
+using static Constants;
 
 /// <summary>
 /// Holds one ResultScrollContainer per listed player, keyed by user id, laid out by a vertical

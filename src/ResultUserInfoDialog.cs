@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Constants;
+using static Constants;
 
 /// <summary>
 /// Pop-up over the result screen with request or accept, block and back buttons for one player. It

@@ -8,6 +8,8 @@ public class StampData
     /// </summary>
     public enum StampType
     {
+        NONE = -1,      // スタンプなし
+
         /// <summary>
         /// ON_OFF and CONFIG are control entries, not stamps a player sends; isPushStamp returns
         /// false for them.

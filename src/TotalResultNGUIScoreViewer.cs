@@ -120,7 +120,7 @@ public class TotalResultNGUIScoreViewer : MonoBehaviour
 		for( int i = 0;i < roundDataList.Count - 1;i ++ )
 		{
 			var roundData = roundDataList[ i ];
-			if( roundData.winPlayerType == PlayerData.Type.PLAYER )
+			if( roundData.winPlayerType == GameController.PlayerType.MY )
 			{
 				myPoint += roundData.winPoint;
 			}
@@ -161,7 +161,7 @@ public class TotalResultNGUIScoreViewer : MonoBehaviour
 				{
 					// 試合に負けたら、命ゲージを表示する
 					var lastRoundData = roundDataList[ roundDataList.Count - 1 ];
-					if( lastRoundData.winPlayerType == PlayerData.Type.PLAYER )
+					if( lastRoundData.winPlayerType == GameController.PlayerType.MY )
 					{
 						// Example: myPoint 3, enemyPoint 5, last round won by me for 2 gives 5 <=
 						// 5, so the flag is true.
@@ -289,7 +289,7 @@ public class TotalResultNGUIScoreViewer : MonoBehaviour
 		var prevResult = myPointNumSp.number - enemyPointNumSp.number;
 
 		var roundData = roundDataList[ roundDataList.Count - 1 ];
-		var targetNumSp = roundData.winPlayerType == PlayerData.Type.PLAYER ? myPointNumSp : enemyPointNumSp;
+		var targetNumSp = roundData.winPlayerType == GameController.PlayerType.MY ? myPointNumSp : enemyPointNumSp;
 		var targetPrevPoint = targetNumSp.number;
 		var targetPoint = targetPrevPoint + roundData.winPoint;
 

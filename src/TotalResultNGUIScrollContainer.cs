@@ -61,7 +61,7 @@ public class TotalResultNGUIScrollContainer : MonoBehaviour
 		// In a draw neither number is set, so both sides show the 0 from Init.
 		if( !roundData.drawFlg )
 		{
-			if( roundData.winPlayerType == PlayerData.Type.PLAYER )
+			if( roundData.winPlayerType == GameController.PlayerType.MY )
 			{
 				numSp = myPointNumSp;
 				resultSp.spriteName = RESULT_SP_NAME_WIN;

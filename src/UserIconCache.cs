@@ -175,7 +175,7 @@ public class UserIconCache : SaveBaseMonoBehaviourData
         // "-2" is the id of the CPU opponent, whose icon comes from its gender.
         if ("-2".Equals(userId))
         {
-            if (GameCpuManager.instance.GetCpu().genderType == Constants.GenderType.MALE)
+            if (GameCpuManager.instance.GetCpu().genderType == GameCpuBase.GenderType.MAN)
             {
                 return ICON_NPC_MALE;
             }

@@ -7,6 +7,13 @@ using System.Text;
 // ユーザー情報
 // 
 public class UserInfoData {
+    // 画像を取得し直す対象の画像状態 (Constants.USER_ICON_STATE_*)
+    public enum IconState {
+        REQUIRED_DATA_READJUEST  = Constants.USER_ICON_STATE_OK,          // 誰でも表示できる
+        REQUIRED_NEWDATA_LOADING = Constants.USER_ICON_STATE_NONE_CHECK,  // 未チェック(フレンドのみ)
+        REQUIRED_FRIEND          = Constants.USER_ICON_STATE_SOME_NG,     // 一部NG(フレンドのみ)
+    }
+
     // 画像場合の初期バージョン
     public const int ICON_VER_INIT = 0;
 

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-using Bn12.Unity.Dispatcher;
-using Zensatra.Utility;
 
 namespace Zensatra.Ad
 {

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using UnityEngine;
 
 using Zensatra;
-using Zensatra.HTTP;
 using Zensatra.Ad;
 
 namespace Zensatra.Ad
