@@ -577,6 +577,274 @@ public partial class GameController : Photon.MonoBehaviour, GameInputManager.Inp
         }
     }
 
+    /// <summary>
+    /// ゲームシーンの初回初期化。Awake から同期的に走るので、Update が参照するもの(errorDCDialog など)は
+    /// 最初の yield より前に作る。最後にシーンフェードを明けて、他のルーム入室経路と同じく CONNECT_IN_ROOM へ。
+    /// </summary>
+    IEnumerator StartInit()
+    {
+        //入力
+        GameInputManager inputManager = gameObject.GetComponent<GameInputManager>();
+        inputManager.Init(this);
+
+        //タイマー
+        updateTimeChecker = TimeChecker.CreateChecker(0f);
+        stateHoldErrorTimeChecker = TimeChecker.CreateChecker(0f);
+
+        //フェード(シーン全体は黒から明ける、ダイアログ用の暗幕は透明から)
+        nguiAllFade = NGUIFadeObject.CreateObject(uiOnNGUIPanel.gameObject, true);
+        nguiAllFade.SetAlpha(1f);
+        nguiAllFade.SetDepth(1000);
+
+        nguiFade = NGUIFadeObject.CreateObject(uiOnNGUIPanel.gameObject, true);
+        nguiFade.SetAlpha(0f);
+        nguiFade.SetDepth(99);
+
+        fadeObj = FadeObject.CreateObject(gameObject, true);
+
+        //切断ダイアログ
+        errorDCDialog = PhotonErrorDisconnectDialog.CreateObject(uiOnNGUIPanel.gameObject);
+        errorDCDialog.Init(() => {
+            StartCoroutine(Fade(1f, 0.5f));
+            SoundManager.instance.StopBgm(0.3f);
+        });
+        errorDCDialog.SetDepth(900);
+
+        //ラウンド情報(月数は入ったルームのプロパティから)
+        roundDataManager = new GameRoundDataManager();
+        roundDataManager.Init(PhotonNetwork.room != null ? PhotonGameManager.GetRoundType(PhotonNetwork.room) : GlobalData.instance.gameRoundType);
+        roundEffect = RoundEffectObject.CreateObject(uiPanel.gameObject);
+        roundViewer = RoundViewer.CreateObject(uiPanel.gameObject);
+
+        //カード置き場
+        deckCardViewer = DeckCardViewer.CreateObject(gameObject);
+        deckCardViewer.Init();
+        fieldCardViewer = FieldCardViewer.CreateObject(gameObject);
+        fieldCardViewer.Init();
+        dicHandViewer = new Dictionary<PlayerType, HandCardViewer>();
+        dicGetCardViewer = new Dictionary<PlayerType, GetCardViewer>();
+        dicWinningData = new Dictionary<PlayerType, List<WinningHandData>>();
+        dicWinningTypeValue = new Dictionary<PlayerType, Dictionary<WinningHandData.WinningHandType, int>>();
+        dicWinningLabel = new Dictionary<PlayerType, Dictionary<WinningHandData.WinningHandType, WinningLabel>>();
+        dicKoiKoiCnt = new Dictionary<PlayerType, int>();
+        foreach (PlayerType playerType in System.Enum.GetValues(typeof(PlayerType)))
+        {
+            dicHandViewer[playerType] = HandCardViewer.CreateObject(gameObject);
+            dicHandViewer[playerType].Init(playerType);
+            dicGetCardViewer[playerType] = GetCardViewer.CreateObject(gameObject);
+            dicGetCardViewer[playerType].Init(playerType);
+            dicWinningData[playerType] = new List<WinningHandData>();
+            dicWinningTypeValue[playerType] = new Dictionary<WinningHandData.WinningHandType, int>();
+            dicWinningLabel[playerType] = new Dictionary<WinningHandData.WinningHandType, WinningLabel>();
+            dicKoiKoiCnt[playerType] = 0;
+            dicGetMonViewer[playerType] = GameGetMonViewer.CreateObject(uiPanel.gameObject);
+            dicGetMonViewer[playerType].Init(playerType);
+            dicWinningChainViewer[playerType] = GameWinningChainViewer.CreateObject(uiPanel.gameObject);
+            dicWinningChainViewer[playerType].Init(playerType);
+        }
+
+        //花札48枚を山札に(入力はGameInputManager経由でこのクラスへ)
+        foreach (CardObject.Month month in System.Enum.GetValues(typeof(CardObject.Month)))
+        {
+            if (month == CardObject.Month._empty) continue;
+            foreach (CardObject.MonthIndex monthIndex in System.Enum.GetValues(typeof(CardObject.MonthIndex)))
+            {
+                CardObject card = CardObject.CreateObject(deckCardViewer.gameObject);
+                card.Init(month, monthIndex, CardObject.CardState.CARD_STATE_DECK, "DeckCards", 0, true, Vector3.zero, inputManager);
+                deckCardViewer.AddCard(card, false);
+            }
+        }
+
+        //ライト
+        dicGameLight = new Dictionary<GameLightObj.LightType, GameLightObj>();
+        foreach (GameLightObj.LightType lightType in System.Enum.GetValues(typeof(GameLightObj.LightType)))
+        {
+            dicGameLight[lightType] = GameLightObj.CreateObject(gameObject, lightType);
+            dicGameLight[lightType].SetView(false, false);
+        }
+
+        //演出・結果
+        effectManager = GameEffectManager.CreateObject(uiOnNGUIPanel);
+        resultViewer = GameResultViewer.CreateObject(uiResultPanel.gameObject);
+        resultViewer.Init(uiResultPanel);
+
+        //手番のカーソルと勝者アイコン
+        userIconCursor = CommonNGUISprite.CreateObject(uiPanel.gameObject, true);
+        userIconCursor.Init("Game", USER_ICON_SURSOR_NAME);
+        userIconCursor.SetDepth(USER_ICON_CURSOR_DEPTH);
+        userIconCursor.SetColor(Constants.COLOR_CLEAR);
+        winnerUserIcon = CommonNGUITexture.CreateObject(uiOnNGUIPanel.gameObject);
+        winnerUserIcon.Init(null, USER_ICON_DEPTH);
+        winnerUserIcon.SetAlpha(0f);
+
+        //制限時間(手番とこいこいダイアログで共用)
+        timeLimitViewer = GameTimeLimitIconViewer.CreateObject(uiPanel.gameObject);
+        timeLimitViewer.Init(5);
+
+        //こいこいダイアログ
+        koikoiDialog = KoiKoiDialog.CreateObject(uiOnNGUIPanel.gameObject, true);
+        koikoiDialog.Init(onAgariButton, onKoiKoiButton);
+        koikoiDialog.SetTimeLimit(timeLimitViewer);
+        koikoiDialog.gameObject.SetActive(false);
+
+        //カード操作ボタン(出す/キャンセル)
+        System.Action takeOutAction = () => {
+            CardObject card = OnInputEventGetSelectCard();
+            if (card != null) OnInputEventTakeOutCard(card, card, TakeOutType.TAKEOUT_TYPE_SELECT);
+        };
+        selectCardActionViewer = GameSelectCardActionViewer.CreateObject(uiOnNGUIPanel.gameObject);
+        selectCardActionViewer.Init(takeOutAction, takeOutAction, OnInputEventCancelSelectHandCard);
+
+        //通信
+        connector = ConnectObject.CreateObject();
+        connectDialog = NGUIConnectDialog.CreateObject(uiOnNGUIPanel.gameObject);
+        connectDialog.Init();
+        connectDialog.SetDepth(800);
+
+        commonDialog = CommonNGUIDialog.CreateObject(uiPanel.gameObject, false);
+        commonDialog.Init(true, 0.8f);
+        commonDialog.SetHitSize(UIRoot.Width, UIRoot.Height);
+        commonDialog.SetDepth(100);
+
+        //退室確認(準備パネル・メニュー・観戦バーの退室ボタンから)
+        leaveConfirmDialog = GameLeaveConfirmDialog.CreateObject(uiOnNGUIPanel.gameObject);
+        leaveConfirmDialog.Init();
+        leaveConfirmDialog.SetDepth(100);
+        System.Action showLeaveConfirm = () => {
+            nguiFade.Fade(0.4f, 0.3f, 0f);
+            fadeObj.SetStateHitOnly(0.3f, 0f);
+            StartCoroutine(leaveConfirmDialog.Show());
+        };
+        leaveConfirmDialog.SetOnCansel(() => {
+            nguiFade.Fade(0f, 0.3f, 0f);
+            fadeObj.Fade(0f, 0.3f, 0f);
+            StartCoroutine(leaveConfirmDialog.Hide());
+            menuButton.SetClickActionEnable(true);
+            spectorViewer.SetHitEnable(true);
+            if (state == State.READY || state == State.READY_OK) readyConfirmManager.SetHitEnable(true);
+        });
+        leaveConfirmDialog.SetOnLeave(() => {
+            nguiFade.Fade(0f, 0.3f, 0f);
+            StartCoroutine(leaveConfirmDialog.Hide());
+            readyConfirmManager.Hide(0.3f);
+            ChangeState(State.LEAVE_GAME);
+        });
+
+        //リトライ・再戦(ハンドラは StartLeaveGame で設定)
+        retryConfirmDialog = GameRetryConfirmDialog.CreateObject(uiOnNGUIPanel.gameObject);
+        retryConfirmDialog.Init();
+        retryConfirmDialog.SetDepth(100);
+        rematchConfirmDialog = GameRematchConfirmDialog.CreateObject(uiOnNGUIPanel.gameObject);
+        rematchConfirmDialog.Init();
+        rematchConfirmDialog.SetDepth(100);
+        gameLifeViewer = GameLifeViewer.CreateObject(uiOnNGUIPanel.gameObject);
+        gameLifeViewer.Init();
+        gameLifeViewer.SetDepth(100);
+
+        //メニュー
+        menuDialog2 = GameMenuDialog2.CreateObject(uiOnNGUIPanel.gameObject);
+        menuDialog2.Init(() => { StartCoroutine(HideGameMenuDialog()); });
+        GameMenuOneButtonContainer leaveContainer = GameMenuOneButtonContainer.CreateObject(menuDialog2.gameObject);
+        leaveContainer.Init("部屋から退室", CommonNGUIButton.ImageIndex.TAISITU, () => {
+            StartCoroutine(HideGameMenuDialog(false));
+            StartCoroutine(leaveConfirmDialog.Show());
+        });
+        menuDialog2.AddContainer("leave", leaveContainer);
+        menuDialog2.SetDepth(100);
+        menuButton = CommonNGUIButton.CreateObject(uiPanelTop.gameObject);
+        menuButton.SetLabel(CommonNGUIButton.ImageIndex.MENU);
+        menuButton.transform.localPosition = new Vector3(UIRoot.Width / 2 - 80, -45, 0);
+        menuButton.transform.localScale = Vector3.one * 0.75f;
+        menuButton.SetSeType(SoundManager.SeType.SELECT);
+        menuButton.SetClickAction(() => { StartCoroutine(ShowGameMenuDialog()); });
+
+        //観戦者
+        spectorViewer = GameSpectorViewer.CreateObject(uiPanel.gameObject);
+        spectorViewer.Init(showLeaveConfirm);
+
+        //ユーザー戦績(ユーザー情報のタップで開く)
+        userRecordDialog = GameUserRecordDialog.CreateObject(uiOnNGUIPanel.gameObject);
+        userRecordDialog.Init((string userId) => {
+            nguiFade.Fade(0f, 0.3f, 0f);
+            fadeObj.Fade(0f, 0.3f, 0f);
+            StartCoroutine(userRecordDialog.Hide());
+            if (dicUserInfoObj.ContainsKey(userId)) dicUserInfoObj[userId].SetClickActionEnable(true);
+        }, (string userId) => {
+            // NGは切り替え式
+            if (GlobalData.instance.isNgUser(userId)) GlobalData.instance.RemoveNgUser(userId);
+            else                                      GlobalData.instance.AddNgUser(userId);
+            if (dicUserInfoObj.ContainsKey(userId)) dicUserInfoObj[userId].SetNg();
+        });
+        userRecordDialog.SetDepth(100);
+
+        //準備確認。準備OKで READY_OK、ひとりのマスターならコンピュータと1戦
+        readyConfirmManager = GameReadyConfirmManager.CreateObject(uiOnNGUIPanel.gameObject);
+        readyConfirmManager.Init(false, () => {
+            if (state != State.READY) return;
+            bool cpuFlg = PhotonNetwork.isMasterClient && readyConfirmManager.targetCpuFlg;
+            cpuPlayFlg = cpuFlg;
+            roundDataManager.SetNpcFlg(cpuFlg);
+            ChangeState(cpuFlg ? State.SET_DATA : State.READY_OK);
+        }, showLeaveConfirm);
+        readyConfirmManager.SetHitEnable(false);
+
+        //スタンプ
+        stampObjectViewer = GameStampObjectViewer.CreateObject(uiOnNGUIPanel.gameObject);
+        stampObjectViewer.Init();
+        stampButtonViewer = GameStampButtonViewer.CreateObject(uiOnNGUIPanelBottom.gameObject);
+        stampButtonViewer.Init((StampData.StampType stampType) => {
+            if (stampType == StampData.StampType.ON_OFF)
+            {
+                stampButtonViewer.SetOnOff(!stampButtonViewer.onFlg);
+            }
+            else if (stampType == StampData.StampType.CONFIG)
+            {
+                StartCoroutine(ShowStampSelectViewer());
+            }
+            else
+            {
+                ViewStamp(UserData.instance.userInfo.userId, stampType, true);
+                stampButtonViewer.SetCoolDown(true);
+            }
+        });
+        stampSelectViewer = GameStampSelectDialog.CreateObject(uiOnNGUIPanel.gameObject);
+        stampSelectViewer.Init((StampData.StampType stampType) => {
+            // 選んだスタンプを送り、よく使うスタンプの先頭に入れる
+            UserData.instance.SetStampList(stampType);
+            stampButtonViewer.RefreshStamopIcon();
+            ViewStamp(UserData.instance.userInfo.userId, stampType, true);
+            stampButtonViewer.SetCoolDown(true);
+            StartCoroutine(HideStampSelectViewer());
+        }, () => { StartCoroutine(HideStampSelectViewer()); });
+        stampSelectViewer.SetDepth(100);
+
+        //デバッグ表示
+        if (Debug.isDebugBuild)
+        {
+            debugViewFlg = true;
+            System.Func<int, DebugLabel> createDebugLabel = (int posY) => {
+                DebugLabel label = DebugLabel.CreateObject(uiOnNGUIPanel.gameObject);
+                label.SetParam(DebugLabel.ParamType.PIVOT, UIWidget.Pivot.TopLeft);
+                label.SetParam(DebugLabel.ParamType.POS, new Vector3(10 - UIRoot.Width / 2, posY, 0));
+                label.SetParam(DebugLabel.ParamType.SIZE, 16);
+                label.SetParam(DebugLabel.ParamType.WIDTH, UIRoot.Width - 20);
+                label.SetParam(DebugLabel.ParamType.HEIGHT, 60);
+                return label;
+            };
+            debugStateLabel = createDebugLabel(UIRoot.Height / 2 - 10);
+            debugCPLabel = createDebugLabel(UIRoot.Height / 2 - 30);
+            debugPhotonInfoLabel = createDebugLabel(UIRoot.Height / 2 - 90);
+        }
+
+        //ルームに入った状態から始める
+        yield return StartCoroutine(roundEffect.StartRoundNextAnimetion(1, nowBgSp, nextBgSp));
+        RPCManager.instance.pgm.Init();
+        yield return StartCoroutine(Fade(0f, 0.5f));
+
+        canUpdateFlg = true;
+        ChangeState(State.CONNECT_IN_ROOM);
+    }
+
     IEnumerator StartConnectInRoom()
     {
         if (fadeObj.isFadeOn() == false) fadeObj.Fade(0.4f, 0.3f);

@@ -133,7 +133,7 @@ public class GameSpectorDialog : MonoBehaviour {
         viewAlphaOnFlg = true;
         timeChecker.Set(2f);
         
-        dialog.SetClickActionEnableAll();
+        dialog.SetClickActionEnableAll(true);
     }
 
     //--------------------------------

@@ -1,0 +1,11 @@
+/// <summary>
+/// フレンドロビーのイベント
+/// </summary>
+public class FriendLobbyEvent
+{
+	public interface FriendLobbyEventListner
+	{
+		// ルームを選択した
+		void OnJoinRoom(RoomInfo roomInfo);
+	}
+}
