@@ -2,7 +2,9 @@
 // controller, loads Boot and runs frames until Application.Quit or the frame limit.
 // Usage: start [--frames N] [--data DIR] [--debug]
 using System;
+using System.Collections.Generic;
 using UnityEngine;
+using Object = UnityEngine.Object;
 
 public static class Program
 {
@@ -20,6 +22,14 @@ public static class Program
 		Host.RegisterScene("Ranking", () => Host.CreateSceneObject<RankingController>("RankingController"));
 		Host.RegisterScene("Record", () => Host.CreateSceneObject<RecordController>("RecordController"));
 		Host.RegisterScene("Debug", () => Host.CreateSceneObject<DebugController>("DebugController"));
+
+		// The card atlas that CardObject loads: 48 cards, the back and the glow, blank like all missing art.
+		var cards = new List<Object>();
+		for (int m = 0; m < 12; m++)
+			for (int i = 0; i < 4; i++) cards.Add(new Sprite { name = "card" + (CardObject.Month)m + (CardObject.MonthIndex)i });
+		cards.Add(new Sprite { name = "card_back" });
+		cards.Add(new Sprite { name = "card_cosle" });
+		Host.RegisterAssets("Sprites/GameCard/GameCards", cards.ToArray());
 	}
 
 	public static int Main(string[] args)

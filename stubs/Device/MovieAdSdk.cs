@@ -1,5 +1,5 @@
 // Stands in for the movie ad SDKs (Unity Ads, AdColony): a network is ready a frame after Initialize,
-// and Show "plays" a blank movie to its end and reports it watched a frame or two later.
+// and Show "plays" a blank movie to its end and reports it watched on a later frame.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -18,6 +18,6 @@ public static class MovieAdSdk
 	public static void Show(string network, Action<bool> onFinish)
 	{
 		bool watched = IsReady(network);
-		Host.Post(() => Host.Post(() => onFinish(watched)));
+		Host.Post(() => onFinish(watched));
 	}
 }

@@ -221,7 +221,7 @@ public static class PhotonNetwork
 
 	internal static void OnLinkUp(PhotonLink l)
 	{
-		if (l != link) return;
+		if (l != link || connectionState == ConnectionState.Disconnecting) return;
 		connectionState = ConnectionState.Connected;
 		Dispatch("OnConnectedToPhoton", new object[0]);
 		lobby = string.Empty;
@@ -236,7 +236,7 @@ public static class PhotonNetwork
 		insideLobby = false;
 		roomList = new RoomInfo[0];
 		connectionState = ConnectionState.Disconnected;
-		if (!connected) { Dispatch("OnFailedToConnectToPhoton", new object[] { DisconnectCause.ExceptionOnConnect }); return; }
+		if (!connected && !requested) { Dispatch("OnFailedToConnectToPhoton", new object[] { DisconnectCause.ExceptionOnConnect }); return; }
 		if (!requested) Dispatch("OnConnectionFail", new object[] { DisconnectCause.Exception });
 		Dispatch("OnDisconnectedFromPhoton", new object[0]);
 	}
@@ -354,12 +354,12 @@ public static class PhotonNetwork
 		Host.Post(() => Dispatch(name, args));
 	}
 
-	// Sends the callback to each active MonoBehaviour: the method of that name taking the arguments given,
-	// or else one taking none.
+	// Sends the callback, as Unity's SendMessage would, to each MonoBehaviour of the active GameObjects: the method of that
+	// name taking the arguments given, or else one taking none.
 	static void Dispatch(string name, object[] args)
 	{
 		foreach (MonoBehaviour mb in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>()) {
-			if (mb == null || !mb.enabled || !mb.gameObject.activeInHierarchy) continue;
+			if (mb == null || !mb.gameObject.activeInHierarchy) continue;
 			MethodInfo best = null;
 			for (Type t = mb.GetType(); t != null && t != typeof(MonoBehaviour) && best == null; t = t.BaseType) {
 				foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {

@@ -13,6 +13,7 @@ namespace UnityEngine
 		internal bool activeSelf0 = true;
 		internal bool live;         // シーン上のオブジェクト (false: Resources のテンプレート)
 		internal bool keepOnLoad;
+		internal bool blank;        // 空のプレハブ/シーンから作られた (欠けた部品を空で補う)
 		public int layer;
 		public string tag = "Untagged";
 		public Transform transform { get; private set; }
@@ -24,6 +25,7 @@ namespace UnityEngine
 			transform = new Transform();
 			Attach(transform);
 			live = Host.building == 0;
+			blank = !live;
 			if (live) Host.objects.Add(this);
 		}
 
@@ -81,12 +83,23 @@ namespace UnityEngine
 		public T GetComponent<T>()
 		{
 			foreach (var c in components) if (c is T t && !c.destroyed) return t;
-			return default;
+			return (T)(object)AddMissingPart(typeof(T));
 		}
 		public Component GetComponent(Type type)
 		{
 			foreach (var c in components) if (type.IsInstanceOfType(c) && !c.destroyed) return c;
-			return null;
+			return AddMissingPart(type);
+		}
+
+		// A blank prefab lacks the engine and NGUI parts that the real one carried beside its script
+		// (collider, widget, button...): the first lookup of such a part adds a blank one.
+		Component AddMissingPart(Type type)
+		{
+			if (!blank || destroyed || !typeof(Component).IsAssignableFrom(type) || type.Assembly != typeof(Object).Assembly) return null;
+			if (type == typeof(Collider)) type = typeof(BoxCollider);
+			else if (type == typeof(Collider2D)) type = typeof(BoxCollider2D);
+			else if (type == typeof(Renderer)) type = typeof(SpriteRenderer);
+			return type.IsAbstract || typeof(Transform).IsAssignableFrom(type) ? null : AddComponent(type);
 		}
 		public T[] GetComponents<T>()
 		{

@@ -96,6 +96,7 @@ namespace UnityEngine
 			var go = new GameObject(src.name);
 			map[src] = go;
 			go.activeSelf0 = src.activeSelf;
+			go.blank = src.blank;
 			go.layer = src.layer;
 			go.tag = src.tag;
 			if (src.transform.GetType() != typeof(Transform)) go.ReplaceTransform(src.transform.GetType());

@@ -82,10 +82,9 @@ namespace UnityEngine
 		static void Fill(Component c, List<Component> chain, ref int budget)
 		{
 			chain.Add(c);
-			var stub = typeof(Object).Assembly;
 			foreach (var f in Object.CopiedFields(c.GetType()))
 			{
-				if (f.DeclaringType.Assembly == stub || f.GetValue(c) != null) continue;
+				if (f.DeclaringType.Namespace == typeof(Object).Namespace || f.GetValue(c) != null) continue;
 				var ft = f.FieldType;
 				if (ft == typeof(GameObject))
 				{
