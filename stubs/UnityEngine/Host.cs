@@ -302,7 +302,13 @@ namespace UnityEngine
 
 		static void StepCoroutines(bool endOfFrame)
 		{
-			foreach (var c in coroutines.ToArray())
+			// Waits on a download or an async load are stepped first, so the loops that poll the
+			// result later in the frame see it done, as they do in Unity.
+			var all = coroutines.ToArray();
+			var ordered = new List<Coroutine>();
+			foreach (var c in all) if (c.wait is AsyncOperation || (c.stack.Count > 0 && c.stack.Peek() is CustomYieldInstruction)) ordered.Add(c);
+			foreach (var c in all) if (!ordered.Contains(c)) ordered.Add(c);
+			foreach (var c in ordered)
 			{
 				if (c.done) continue;
 				if (c.owner.destroyed || !c.owner.gameObject.activeInHierarchy) { c.done = true; continue; }
