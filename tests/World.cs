@@ -1,0 +1,107 @@
+// Test helpers: the stand-in server started once on loopback, a fresh device for each test, and the
+// player loop run until something happens.
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public static class World
+{
+	static Process server;
+	public static int port, relayPort;
+	public static readonly List<string> log = new List<string>();
+
+	public static string Root
+	{
+		get
+		{
+			var d = new DirectoryInfo(AppContext.BaseDirectory);
+			while (!File.Exists(Path.Combine(d.FullName, "Game.slnx"))) d = d.Parent;
+			return d.FullName;
+		}
+	}
+
+	static int FreePort()
+	{
+		var l = new TcpListener(IPAddress.Loopback, 0);
+		l.Start();
+		int p = ((IPEndPoint)l.LocalEndpoint).Port;
+		l.Stop();
+		return p;
+	}
+
+	/// <summary>Starts the stand-in server (game web server, ad server, Photon relay) once for the run.</summary>
+	public static void StartServer()
+	{
+		if (server != null) return;
+		port = FreePort();
+		relayPort = FreePort();
+		string dll = Path.Combine(AppContext.BaseDirectory, "GameServer.dll");
+		var psi = new ProcessStartInfo("dotnet", "\"" + dll + "\" " + port) { RedirectStandardOutput = true, UseShellExecute = false };
+		psi.Environment["PHOTON_RELAY"] = "127.0.0.1:" + relayPort;
+		server = Process.Start(psi);
+		server.StandardOutput.ReadLine();
+		AppDomain.CurrentDomain.ProcessExit += (s, e) => { try { server.Kill(); } catch { } };
+		Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + port);
+		Environment.SetEnvironmentVariable("no_proxy", "");
+		Environment.SetEnvironmentVariable("PHOTON_RELAY", "127.0.0.1:" + relayPort);
+		Application.logMessageReceived += (c, s, t) => { lock (log) log.Add(c); };
+	}
+
+	/// <summary>A new device: nothing saved, no objects, no singletons, the scene table of the start.</summary>
+	public static string NewDevice(bool debugBuild = false)
+	{
+		StartServer();
+		if (PhotonNetwork.connectionState != ConnectionState.Disconnected) PhotonNetwork.Disconnect();
+		Host.Reset();
+		Host.paced = false;
+		foreach (var t in typeof(GameController).Assembly.GetTypes())
+			foreach (var f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+				if ((f.Name == "_instance" || f.Name == "instance") && !f.IsInitOnly && !f.IsLiteral) f.SetValue(null, null);
+		string data = Path.Combine(Path.GetTempPath(), "koikoi-test", Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(data);
+		Application.persistentDataPath = data;
+		UnityEngine.Debug.isDebugBuild = debugBuild;
+		lock (log) log.Clear();
+		Program.Register();
+		return data;
+	}
+
+	/// <summary>Loads a scene the way the game does and runs frames until cond holds; false if it never does.</summary>
+	public static bool Run(Func<bool> cond, int maxFrames = 3000)
+	{
+		for (int i = 0; i < maxFrames; i++)
+		{
+			if (cond()) return true;
+			Host.RunFrame(1f / 30f);
+			if (i % 10 == 9) System.Threading.Thread.Sleep(2);
+		}
+		return cond();
+	}
+
+	public static void Frames(int n) => Run(() => false, n);
+
+	public static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
+
+	public static object Get(object o, string field) =>
+		o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.GetValue(o)
+		?? o.GetType().GetProperty(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.GetValue(o);
+
+	public static string State(MonoBehaviour c) => Get(c, "state")?.ToString();
+
+	/// <summary>The texts of every active label: what the player sees.</summary>
+	public static string Screen() => string.Join("\n", UnityEngine.Object.FindObjectsOfType<UILabel>().Where(l => l.gameObject.activeInHierarchy).Select(l => l.text));
+
+	public static bool Logged(string text) { lock (log) return log.Any(l => l.Contains(text)); }
+
+	/// <summary>NGUI's click on a GameObject.</summary>
+	public static void Click(Component c) => UICamera.Notify(c.gameObject, "OnClick", null);
+}
