@@ -113,14 +113,14 @@ public class NGUIInheritCodeDialog : MonoBehaviour
 		this.dialog.SetSize(DIALOG_WIDTH, DIALOG_HEIGHT, false);
 
 		// メールアイコンスプライト
-		this.mailSp = CommonNGUISprite.CreateObject(this.gameObject);
+		this.mailSp = CommonNGUISprite.CreateObject(this.gameObject, true);
 		this.mailSp.Init(uiAtlas, "mail");
 		this.mailSp.transform.localScale = Vector3.one * MAIL_SCALE;
 		this.mailSp.transform.localPosition = MAIL_POS;
 		this.dialog.AddSprite("mail", this.mailSp);
 
 		// コード背景スプライト
-		this.codeBgSp = CommonNGUISprite.CreateObject(this.gameObject);
+		this.codeBgSp = CommonNGUISprite.CreateObject(this.gameObject, true);
 		this.codeBgSp.Init(uiAtlas, "name_frame");
 		this.codeBgSp.SetSpriteType(UISprite.Type.Sliced);
 		// The 286 by 45 frame is centred at the same y of -50 as the code label, so the code sits

@@ -49,6 +49,7 @@ public static class World
 		psi.Environment["PHOTON_RELAY"] = "127.0.0.1:" + relayPort;
 		server = Process.Start(psi);
 		server.StandardOutput.ReadLine();
+		System.Threading.Tasks.Task.Run(() => server.StandardOutput.ReadToEnd());
 		AppDomain.CurrentDomain.ProcessExit += (s, e) => { try { server.Kill(); } catch { } };
 		Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + port);
 		Environment.SetEnvironmentVariable("no_proxy", "");
@@ -60,7 +61,11 @@ public static class World
 	public static string NewDevice(bool debugBuild = false)
 	{
 		StartServer();
-		if (PhotonNetwork.connectionState != ConnectionState.Disconnected) PhotonNetwork.Disconnect();
+		if (PhotonNetwork.connectionState != ConnectionState.Disconnected)
+		{
+			PhotonNetwork.Disconnect();
+			Run(() => PhotonNetwork.connectionState == ConnectionState.Disconnected, 300);
+		}
 		Host.Reset();
 		Host.paced = false;
 		foreach (var t in typeof(GameController).Assembly.GetTypes())
@@ -75,10 +80,11 @@ public static class World
 		return data;
 	}
 
-	/// <summary>Loads a scene the way the game does and runs frames until cond holds; false if it never does.</summary>
-	public static bool Run(Func<bool> cond, int maxFrames = 3000)
+	/// <summary>Runs frames until cond holds, or for at most maxFrames frames and 30 s of real time (the network is real); false if it never does.</summary>
+	public static bool Run(Func<bool> cond, int maxFrames = int.MaxValue)
 	{
-		for (int i = 0; i < maxFrames; i++)
+		var clock = Stopwatch.StartNew();
+		for (int i = 0; i < maxFrames && clock.Elapsed.TotalSeconds < 30; i++)
 		{
 			if (cond()) return true;
 			Host.RunFrame(1f / 30f);
