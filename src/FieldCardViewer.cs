@@ -1574,7 +1574,7 @@ public class FieldCardViewer : MonoBehaviour
         }
 
         // 場を獲得した時は、場を獲得したことによるカウンターを設定
-        if (takeOutTweenData.cardState == CardObject.CardState.CARD_STATE_HAND_SELECT)
+        if (takeOutTweenData.cardState == CardObject.CardState.CARD_STATE_SELF_HAND)
         {
             // ゲームスタート時のカウンター設定
             CounterEventManager.instance.SetCan(CounterEventManager.CounterEventType.GAME_START_OPEN_DECK);
@@ -1597,7 +1597,7 @@ public class FieldCardViewer : MonoBehaviour
     private void TakeOutCardTweenChangeStateFieldEmptyFunc(TakeOutTweenData takeOutTweenData)
     {
         // 場を獲得した時は、場を獲得したことによるカウンターを設定
-        if (takeOutTweenData.cardState == CardObject.CardState.CARD_STATE_HAND_SELECT)
+        if (takeOutTweenData.cardState == CardObject.CardState.CARD_STATE_SELF_HAND)
         {
             CounterEventManager.instance.SetCan(CounterEventManager.CounterEventType.GAME_START_OPEN_DECK);
             if (Debug.isDebugBuild)

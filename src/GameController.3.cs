@@ -412,7 +412,7 @@ public partial class GameController : Photon.MonoBehaviour,
 			return;
 		}
 
-		List<PhotonGameManager.ReceiveData> receiveDataList =  RPCManager.instance.pgm.GetReceiveDataList() ;
+		List<PhotonGameManager.ReceiveData> receiveDataList =  RPCManager.instance.pgm.GetReceiveDataList(false) ;
 		List<PhotonGameManager.ReceiveData> removeReceiveDataList = new List<PhotonGameManager.ReceiveData>();
 
 		// Player list, player choice, ready checks and stamps run before the state step in every
