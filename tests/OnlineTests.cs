@@ -99,6 +99,7 @@ public class OnlineTests : IDisposable
 		Assert.True(World.Run(() => ready.targetCpuFlg && World.Screen().Contains("コンピュータが1戦") && ((CommonNGUIButton)Peer.Get(ready, "readyButton")).GetClickActionEnable()));
 		Peer.Press(ready, "readyButton");
 		string deal = null;
+		int spread = 0;
 		var states = new List<string>();
 		Assert.True(World.Run(() => {
 			string s = Peer.State(g);
@@ -106,13 +107,17 @@ public class OnlineTests : IDisposable
 			{
 				states.Add(s);
 				if (deal == null && s.EndsWith("_TURN"))
+				{
 					deal = Hand(g, GameController.PlayerType.MY).cards.Count + "/" + Hand(g, GameController.PlayerType.ENEMY).cards.Count + "/" + ((DeckCardViewer)Peer.Get(g, "deckCardViewer")).cards.Count;
+					spread = Hand(g, GameController.PlayerType.MY).cards.Select(c => c.transform.localPosition.x).Distinct().Count();
+				}
 			}
 			Peer.Play(g);
 			return s == "GAME_RESULT";
 		}, 20000), string.Join(",", states));
 		Assert.True((bool)Peer.Get(g, "cpuPlayFlg"));
 		Assert.Equal("8/8/24", deal);
+		Assert.Equal(8, spread);	// the hand fan rests each dealt card at its own place
 		var turns = states.Where(s => s.EndsWith("_TURN")).ToList();
 		Assert.Equal("MY_TURN", turns[0]);
 		Assert.True(turns.Count >= 4 && turns.Zip(turns.Skip(1), (a, b) => a != b).All(x => x), string.Join(",", turns));
