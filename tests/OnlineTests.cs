@@ -75,7 +75,7 @@ public class OnlineTests : IDisposable
 		var g = CreateRoomAndWait();
 		Assert.True(World.Run(() => World.Screen().Contains("他の参加者を待っています。")));
 		using var other = new Other("join", "ready");
-		Assert.True(World.Run(() => Seated() && other.Saw("seat PLAYER2"), 100000), other.ToString());
+		Assert.True(World.Run(() => Seated() && other.Saw("seat PLAYER2"), 100000, 60), other.ToString());
 		Assert.Equal(2, PhotonNetwork.playerList.Length);
 		Assert.True(other.Saw("players 2"));
 		var states = new List<string>();
@@ -84,7 +84,7 @@ public class OnlineTests : IDisposable
 			if (states.LastOrDefault() != s) states.Add(s);
 			if (s == "READY") Peer.Press(Peer.Get(g, "readyConfirmManager"), "readyButton");
 			return s == "MY_TURN" && other.Saw("state ENEMY_TURN");
-		}, 100000), string.Join(",", states) + " / " + other);
+		}, 100000, 60), string.Join(",", states) + " / " + other);
 		Assert.Equal(new[] { "READY", "READY_OK", "CONNECT_GAME_START", "DEAL", "MY_TURN" }, states.Intersect(new[] { "READY", "READY_OK", "CONNECT_GAME_START", "DEAL", "MY_TURN" }));
 		string peerId = UserIds().Split(',').Single(id => id != UserData.instance.userInfo.userId);
 		Assert.Contains(peerId, GameBattleSaveData.instance.GetResultViewUserIdList());
@@ -140,12 +140,12 @@ public class OnlineTests : IDisposable
 		using var other = new Other("phrase:" + phrase);
 		NewDevice();
 		Peer.ToTitle();
-		Assert.True(World.Run(() => other.Saw("room " + phrase), 100000), other.ToString());
+		Assert.True(World.Run(() => other.Saw("room " + phrase), 100000, 60), other.ToString());
 		Peer.EnterPhrase(phrase);
 		Assert.Equal(Constants.GameMode.PASSWORD, GlobalData.instance.gameMode);
 		Assert.Equal(phrase, PhotonNetwork.room.name);
 		Assert.Equal(phrase, OptionData.instance.GetOptionParam(OptionData.OptionType.PASSWORD));
-		Assert.True(World.Run(() => PhotonNetwork.playerList.Length == 2 && other.Saw("players 2"), 100000), other.ToString());
+		Assert.True(World.Run(() => PhotonNetwork.playerList.Length == 2 && other.Saw("players 2"), 100000, 60), other.ToString());
 	}
 
 	/// <summary>Job 11: two other clients sit in a nationwide room; this third one taps it in the list, becomes a spectator,
@@ -157,9 +157,9 @@ public class OnlineTests : IDisposable
 		using var second = new Other("join");
 		NewDevice();
 		Peer.ToTitle();
-		Assert.True(World.Run(() => second.Saw("seat PLAYER2"), 100000), first + " / " + second);
+		Assert.True(World.Run(() => second.Saw("seat PLAYER2"), 100000, 60), first + " / " + second);
 		Peer.JoinListedRoom();
-		Assert.True(World.Run(() => Pgm().myPlayerData != null && Pgm().myPlayerData.isSpectator() && World.Screen().Contains("あなたは1番目の観戦者です"), 100000), World.Screen().Replace("\n", " ") + " / " + Pgm().myPlayerData?.state);
+		Assert.True(World.Run(() => Pgm().myPlayerData != null && Pgm().myPlayerData.isSpectator() && World.Screen().Contains("あなたは1番目の観戦者です"), 100000, 60), World.Screen().Replace("\n", " ") + " / " + Pgm().myPlayerData?.state);
 		Assert.Equal(3, PhotonNetwork.playerList.Length);
 	}
 
@@ -176,7 +176,7 @@ public class OnlineTests : IDisposable
 		Assert.True(World.Run(() => {
 			shown |= UnityEngine.Object.FindObjectsOfType<GameStampObject>().Any();
 			return (on && shown) || other.Count("stamp") >= 4;
-		}, 100000), other.ToString());
+		}, 100000, 60), other.ToString());
 		Assert.Equal(on, shown);
 	}
 
@@ -190,7 +190,7 @@ public class OnlineTests : IDisposable
 		using var other = new Other("phrase:" + phrase, "ready", "play", "rematch");
 		NewDevice();
 		Peer.ToTitle();
-		Assert.True(World.Run(() => other.Saw("room " + phrase), 100000), other.ToString());
+		Assert.True(World.Run(() => other.Saw("room " + phrase), 100000, 60), other.ToString());
 		Peer.EnterPhrase(phrase);
 		var g = Game();
 		var states = new List<string>();
@@ -205,7 +205,7 @@ public class OnlineTests : IDisposable
 			alone |= states.Contains("GAME_END") && PhotonNetwork.playerList.Length == 1;
 			bool back = states.Contains("CONNECT_PHOTON_REMATCH_ROOM") ? s == "CHECK_STATE" : alone && other.Saw("state CONNECT_PHOTON_REMATCH_ROOM");
 			return back && PhotonNetwork.playerList.Length == 2;
-		}, 400000), string.Join(",", states) + " / " + other);
+		}, 400000, 100), string.Join(",", states) + " / " + other);
 		Assert.Equal(phrase, PhotonNetwork.room.name);
 	}
 }

@@ -80,11 +80,11 @@ public static class World
 		return data;
 	}
 
-	/// <summary>Runs frames until cond holds, or for at most maxFrames frames and 30 s of real time (the network is real); false if it never does.</summary>
-	public static bool Run(Func<bool> cond, int maxFrames = int.MaxValue)
+	/// <summary>Runs frames until cond holds, or for at most maxFrames frames and the given seconds of real time (the network is real); false if it never does.</summary>
+	public static bool Run(Func<bool> cond, int maxFrames = int.MaxValue, double seconds = 30)
 	{
 		var clock = Stopwatch.StartNew();
-		for (int i = 0; i < maxFrames && clock.Elapsed.TotalSeconds < 30; i++)
+		for (int i = 0; i < maxFrames && clock.Elapsed.TotalSeconds < seconds; i++)
 		{
 			if (cond()) return true;
 			Host.RunFrame(1f / 30f);
