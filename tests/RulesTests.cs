@@ -120,12 +120,7 @@ public class RulesTests : IDisposable
 	{
 		new RulesTests().Dispose();
 		World.NewDevice();
-		Application.LoadLevel("Boot");
-		Assert.True(World.Run(() => World.Find<NGUIInheritCodeDialog>() != null && World.State(World.Find<BootController>()) == "VIEW_INHERIT_CODE"));
-		World.Frames(20);
-		World.Click((Component)World.Get(World.Find<NGUIInheritCodeDialog>(), "backButton"));
-		TitleController title = null;
-		Assert.True(World.Run(() => (title = World.Find<TitleController>()) != null && World.State(title) == "WAIT"));
+		TitleController title = Peer.ToTitle();
 		Go(title, "TO_LOBBY");
 		LobbyController lobby = null;
 		Assert.True(World.Run(() => (lobby = World.Find<LobbyController>()) != null && World.State(lobby) == "WAIT"), "lobby: Photon " + PhotonNetwork.connectionState);

@@ -63,10 +63,7 @@ public class SocialTests
 	static TitleController ToTitle()
 	{
 		World.NewDevice();
-		Application.LoadLevel("Boot");
-		Scene<BootController>("VIEW_INHERIT_CODE");
-		Tap(Field(World.Find<NGUIInheritCodeDialog>(), "backButton"));
-		return Scene<TitleController>("WAIT");
+		return Peer.ToTitle();
 	}
 
 	static T Scene<T>(string state) where T : MonoBehaviour
