@@ -10,7 +10,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-public class OnlineTests : IDisposable
+public class OnlineTests
 {
 	/// <summary>A peer process playing its part of the job; its milestone lines are collected as they come.</summary>
 	sealed class Other : IDisposable
@@ -37,19 +37,6 @@ public class OnlineTests : IDisposable
 		public void Dispose() { try { p.Kill(); } catch { } p.Dispose(); }
 	}
 
-	/// <summary>Takes this client off the relay and waits for the link-down event: World.NewDevice's Host.Reset would drop
-	/// that event if it were still in flight, leaving PhotonNetwork "Disconnecting" for good (for the next test too).</summary>
-	static void Disconnect()
-	{
-		if (PhotonNetwork.connectionState == ConnectionState.Disconnected) return;
-		PhotonNetwork.Disconnect();
-		World.Run(() => PhotonNetwork.connectionState == ConnectionState.Disconnected, 1000);
-	}
-
-	static void NewDevice() { Disconnect(); World.NewDevice(); }
-
-	public void Dispose() => Disconnect();
-
 	static GameController Game() => GameController.instance;
 	static PhotonGameManager Pgm() => RPCManager.instance.pgm;
 	static bool Seated() => Pgm().playerData1 != null && Pgm().playerData2 != null;
@@ -59,7 +46,7 @@ public class OnlineTests : IDisposable
 	/// <summary>A new install in the nationwide lobby creates a 3-month room and waits in the Game scene's ready panel.</summary>
 	static GameController CreateRoomAndWait()
 	{
-		NewDevice();
+		World.NewDevice();
 		Peer.ToTitle();
 		Peer.CreateOnlineRoom();
 		Assert.True(World.Run(() => Peer.State(Game()) == "READY"));
@@ -138,7 +125,7 @@ public class OnlineTests : IDisposable
 	{
 		string phrase = "hana" + Guid.NewGuid().ToString("N").Substring(0, 6);
 		using var other = new Other("phrase:" + phrase);
-		NewDevice();
+		World.NewDevice();
 		Peer.ToTitle();
 		Assert.True(World.Run(() => other.Saw("room " + phrase), 100000, 60), other.ToString());
 		Peer.EnterPhrase(phrase);
@@ -155,7 +142,7 @@ public class OnlineTests : IDisposable
 	{
 		using var first = new Other("create");
 		using var second = new Other("join");
-		NewDevice();
+		World.NewDevice();
 		Peer.ToTitle();
 		Assert.True(World.Run(() => second.Saw("seat PLAYER2"), 100000, 60), first + " / " + second);
 		Peer.JoinListedRoom();
@@ -188,7 +175,7 @@ public class OnlineTests : IDisposable
 	{
 		string phrase = "hana" + Guid.NewGuid().ToString("N").Substring(0, 6);
 		using var other = new Other("phrase:" + phrase, "ready", "play", "rematch");
-		NewDevice();
+		World.NewDevice();
 		Peer.ToTitle();
 		Assert.True(World.Run(() => other.Saw("room " + phrase), 100000, 60), other.ToString());
 		Peer.EnterPhrase(phrase);

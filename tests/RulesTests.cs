@@ -9,20 +9,8 @@ using System.Text;
 using UnityEngine;
 using Xunit;
 
-public class RulesTests : IDisposable
+public class RulesTests
 {
-	/// <summary>
-	/// Leaves Photon disconnected for the next test: World.NewDevice's Disconnect completes only on
-	/// a later frame, and the device reset drops that frame's event, which would leave the client
-	/// Disconnecting for good.
-	/// </summary>
-	public void Dispose()
-	{
-		if (PhotonNetwork.connectionState == ConnectionState.Disconnected) return;
-		PhotonNetwork.Disconnect();
-		World.Run(() => PhotonNetwork.connectionState == ConnectionState.Disconnected, 300);
-	}
-
 	const BindingFlags Any = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
 
 	static object Call(object target, string method, params object[] args) => target.GetType().GetMethod(method, Any).Invoke(target, args);
@@ -118,7 +106,6 @@ public class RulesTests : IDisposable
 	/// </summary>
 	static GameController CpuMatch(Action<List<CardObject>> rig = null, bool toMyTurn = true)
 	{
-		new RulesTests().Dispose();
 		World.NewDevice();
 		TitleController title = Peer.ToTitle();
 		Go(title, "TO_LOBBY");

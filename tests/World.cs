@@ -52,7 +52,6 @@ public static class World
 		System.Threading.Tasks.Task.Run(() => server.StandardOutput.ReadToEnd());
 		AppDomain.CurrentDomain.ProcessExit += (s, e) => { try { server.Kill(); } catch { } };
 		Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + port);
-		Environment.SetEnvironmentVariable("no_proxy", "");
 		Environment.SetEnvironmentVariable("PHOTON_RELAY", "127.0.0.1:" + relayPort);
 		Application.logMessageReceived += (c, s, t) => { lock (log) log.Add(c); };
 	}
@@ -64,7 +63,7 @@ public static class World
 		if (PhotonNetwork.connectionState != ConnectionState.Disconnected)
 		{
 			PhotonNetwork.Disconnect();
-			Run(() => PhotonNetwork.connectionState == ConnectionState.Disconnected, 300);
+			Run(() => PhotonNetwork.connectionState == ConnectionState.Disconnected, 1000);
 		}
 		Host.Reset();
 		Host.paced = false;
