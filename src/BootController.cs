@@ -453,6 +453,7 @@ public class BootController : MonoBehaviour {
 						}
 					}
 					PurchaseRecordManager.instance.Remove( record.transactionId );
+					PurchaseRecordManager.instance.Save();
 				}
 			}
 		}

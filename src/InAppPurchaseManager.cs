@@ -206,6 +206,7 @@ public class InAppPurchaseManager : MonoBehaviour
 
             // 購入記録は削除
             PurchaseRecordManager.instance.Remove(this.purchaseTransactionId);
+            PurchaseRecordManager.instance.Save();
 
             this.successMsg = "購入に成功しました。";
         }

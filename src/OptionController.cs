@@ -627,7 +627,8 @@ public class OptionController : MonoBehaviour, OptionEventListner.EventListner
 	
 	/// <summary>
 	/// Returns true when the connector flagged an error, and also moves to the matching error or
-	/// message state; false means the caller handles success.
+	/// message state; false means the caller handles success, or the name errors that its callback
+	/// explains.
 	/// </summary>
 	private bool CheckConnectResponseError()
 	{
@@ -654,6 +655,12 @@ public class OptionController : MonoBehaviour, OptionEventListner.EventListner
 				case ConnectObject.ResponseCode.ERROR_BAN_ACCOUNT_ICON:
 				case ConnectObject.ResponseCode.ERROR_BAN_ACCOUNT_NAME:
 					ChangeState(State.ERROR_CONNECT_BAN);
+					break;
+				//名前の誤りは呼び出し元のコールバックがメッセージを出す
+				case ConnectObject.ResponseCode.ERROR_NAME_EMPTY:
+				case ConnectObject.ResponseCode.ERROR_NAME_OVER:
+				case ConnectObject.ResponseCode.ERROR_NAME_NG:
+					retFlg = false;
 					break;
 				//メンテ
 				case ConnectObject.ResponseCode.ERROR_MAINTENANCE:

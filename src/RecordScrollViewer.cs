@@ -529,7 +529,7 @@ public class RecordScrollViewer : MonoBehaviour {
 		int friendDrawNum = 0;
 
 		// Friend and password results are summed together into a single section with no split by
-		// round length. Both loops add into the same counters.
+		// round length. Both modes send the same game types, and each type is counted once.
 		foreach( Constants.RoundType roundType in VIEW_DATA[ Constants.GameMode.FRIEND ] )
 		{
 			int connectRoundType = Constants.CONNECT_SEND_ROUND_TYPE[ Constants.GameMode.FRIEND ][ roundType ];
@@ -548,7 +548,7 @@ public class RecordScrollViewer : MonoBehaviour {
 		{
 			int connectRoundType = Constants.CONNECT_SEND_ROUND_TYPE[ Constants.GameMode.PASSWORD ][ roundType ];
 
-			if( userRecordData.ContainsKey( connectRoundType ) )
+			if( userRecordData.ContainsKey( connectRoundType ) && !Constants.CONNECT_SEND_ROUND_TYPE[ Constants.GameMode.FRIEND ].ContainsValue( connectRoundType ) )
 			{
 				friendWinNum += userRecordData[ connectRoundType ].winNum;
 				friendLoseNum += userRecordData[ connectRoundType ].loseNum;

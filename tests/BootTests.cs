@@ -215,6 +215,33 @@ public class BootTests : IDisposable
 		Assert.True(Until(() => Application.loadedLevelName == "Title"));
 	}
 
+	// Job 1's stored receipts: one finished at a start is removed from the device's save, so the next
+	// start sends it no more and reaches Title.
+	[Fact]
+	public void ReceiptFinishedAtBootIsNotSentAtTheNextStart()
+	{
+		NewUser();
+		var c = ConnectObject.CreateObject();
+		c.Init(ConnectObject.ConnectType.PREPARE_PURCHASE);
+		c.SetTypeFormData("articleid", 1);
+		c.Connect(0);
+		Assert.True(Until(() => c.isDone));
+		var records = PurchaseRecordManager.instance;
+		records.Add(new PurchaseRecordManager.PurchaseRecord(1, records.lastTransactionId, "receipt", string.Empty));
+		records.Save();
+		StartBoot();
+		Assert.True(Until(() => Application.loadedLevelName == "Title"));
+		Assert.Single(Sent("pc/top"));
+
+		string data = Application.persistentDataPath;		// the app started again on this device
+		World.NewDevice();
+		Application.persistentDataPath = data;
+		UseResponder();
+		StartBoot();
+		Assert.True(Until(() => Application.loadedLevelName == "Title"));
+		Assert.Empty(Sent("pc/top"));
+	}
+
 	// Job 27: an error logged before Boot (here after an earlier scene) is sent with SEND_ERROR_LOG by
 	// Boot itself, then cleared.
 	[Fact]

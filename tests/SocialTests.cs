@@ -386,11 +386,14 @@ public class SocialTests
 	{
 		var title = ToTitle();
 		Send(ConnectObject.ConnectType.END_GAME, "gt", 11, "result", 1, "mon", 40, "kk", 2);
+		Send(ConnectObject.ConnectType.END_GAME, "gt", 21, "result", 1, "mon", 10, "kk", 0);		// a friend match won
+		Send(ConnectObject.ConnectType.END_GAME, "gt", 21, "result", 2, "mon", 0, "kk", 0);		// and one lost
 		GameCommonDataManager.instance.GetMyGameCommonData().SetData(GameCommonData.Type.FRIEND_BLOCK_NUM, 3);
 		TapTitleButton(title, TitleBottomButton.ButtonType.RECORD);
 		Scene<RecordController>("WAIT");
 		Assert.Contains(UserData.instance.userInfo.userName, World.Screen());
 		Assert.Equal(1, RecordRow("全国 総合対戦 勝利回数"));
+		Assert.Equal((1, 2), (RecordRow("合言葉＆友達と対戦対戦 勝利回数"), RecordRow("合言葉＆友達と対戦対戦 回数")));
 		Assert.Equal(3, RecordRow(((IDictionary)World.Get(World.Find<RecordScrollViewer>(), "containers")).Keys.Cast<string>().Single(k => k.EndsWith("ブロック数"))));
 	}
 }

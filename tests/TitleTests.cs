@@ -163,6 +163,11 @@ public class TitleTests
 			Press(F<CommonNGUIDialog>(title, "messageDialog"));
 			Assert.True(World.Run(() => TitleState() == "WAIT"));
 		}
+
+		var option = OpenOption();		// Option hands the name errors on to its row's message
+		EnterName("");
+		Assert.True(World.Run(() => World.State(option) == "SHOW_MSG_DIALOG" && World.Screen().Contains("名前を入力してください。")), World.Screen());
+		Assert.Equal(name, World.Find<NGUIUserNameInput>().GetComponent<UIInput>().value);
 	}
 
 	[Fact]
@@ -356,5 +361,10 @@ public class TitleTests
 		Assert.Equal(message, manager.errorFlg ? manager.errorMsg : manager.successMsg);
 		Assert.Equal(lives + livesAdded, Lives);
 		Assert.Equal(answer == 211, records.GetPurchaseRecordList().Any());
+		if (livesAdded > 0)
+		{
+			records.Load();		// what the next start reads
+			Assert.Empty(records.GetPurchaseRecordList());
+		}
 	}
 }
