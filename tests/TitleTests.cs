@@ -271,12 +271,17 @@ public class TitleTests
 	}
 
 	[Fact]
-	public void TitleBannerWithNoNetworkIsNoneAndKeepsItsVisibility()
+	public void TitleBannerIsDrawnFromTheAdServersNetworksAndShown()
 	{
 		ToTitle();
 		var ads = Zensatra.Ad.AdManager.instance;
-		Assert.True(World.Run(() => ads.isInitialized));
-		Assert.Null(World.Get(ads, "banner"));
+		Assert.True(World.Run(() => ads.isInitialized && World.Get(ads, "banner") != null));
+		var chosen = (Zensatra.Ad.AdNetwork.Id)World.Get(ads, "bannerId");
+		var banner = (Zensatra.Ad.AdPluginNative)World.Get(ads, "banner");
+		Assert.Contains(chosen, new[] { Zensatra.Ad.AdNetwork.Id.AdMob, Zensatra.Ad.AdNetwork.Id.Nend });
+		Assert.IsType(chosen == Zensatra.Ad.AdNetwork.Id.AdMob ? typeof(Zensatra.Ad.AdPluginAdMob) : typeof(Zensatra.Ad.AdPluginNend), banner);
+		Assert.True(World.Logged("AndroidJavaObject " + banner.pluginClassName + ".createBanner"));
+		Assert.True(World.Logged("AndroidJavaObject " + banner.pluginClassName + ".setVisibleBanner"));
 		Assert.True(ads.visible);
 		ads.SetVisible(false);
 		Assert.False(ads.visible);

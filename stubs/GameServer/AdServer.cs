@@ -1,6 +1,9 @@
 // Stand-in for the ad server (AdConfig.AD_SERVER_URL): MessagePack maps with string keys.
-// No banner network; one movie network (unityads), whose SDK stand-in plays a blank movie and
-// reports it watched, so that the ad-movie gift can run. Results are taken and counted.
+// get_adnetwork names two banner networks, admob and nend, with their ids and draw weights
+// (priority) and a reload_time, all as strings, so that AdManager draws one and its plug-in (the
+// engine stand-in logs the native calls) creates and shows the banner; the house network is left
+// out (its images need asset bundles). One movie network (unityads), whose SDK stand-in plays a
+// blank movie and reports it watched, so that the ad-movie gift can run. Results are taken and counted.
 using System;
 using System.Collections.Generic;
 using System.Threading;
@@ -19,7 +22,10 @@ namespace GameServer
 			switch (endpoint)
 			{
 			case "get_adnetwork":
-				answer["adnetwork"] = new object[0];
+				answer["adnetwork"] = new object[] {
+					new Dictionary<string, object> { { "ad_code", "admob" }, { "priority", "6" }, { "banner_ad_unit_id", "banner-unit-1" } },
+					new Dictionary<string, object> { { "ad_code", "nend" }, { "priority", "4" }, { "api_key", "nend-api-key-1" }, { "spot_id", "1" } } };
+				answer["reload_time"] = "60";
 				answer["movie"] = new object[] {
 					new Dictionary<string, object> { { "movie_code", "unityads" }, { "priority", "1" }, { "game_id", "1" } } };
 				answer["movie_cnt"] = "1";
