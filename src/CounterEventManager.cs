@@ -52,14 +52,14 @@ public class CounterEventManager
 		dicCounter[type]++;
 	}
 
-	// 待ちを減らす. 0 になったらイベント実行可能
+	// 待ちを減らす. 0 に戻ったらイベント実行可能（既に 0 なら何もしない）
 	public void SubCounter(CounterEventType type)
 	{
 		if (dicCounter[type] > 0) {
 			dicCounter[type]--;
-		}
-		if (dicCounter[type] == 0) {
-			dicCan[type] = true;
+			if (dicCounter[type] == 0) {
+				dicCan[type] = true;
+			}
 		}
 	}
 

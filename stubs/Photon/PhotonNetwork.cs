@@ -295,12 +295,14 @@ public static class PhotonNetwork
 			int id = r.ReadInt32(), master = r.ReadInt32();
 			PhotonPlayer p;
 			if (room == null || !others.TryGetValue(id, out p)) break;
-			others.Remove(id);
-			room.count = others.Count + 1;
+			// As PUN: the new master is announced while the one who left is still in the player list, then the player is
+			// removed and OnPhotonPlayerDisconnected follows.
 			bool switched = master != masterId;
 			masterId = master;
-			Dispatch("OnPhotonPlayerDisconnected", new object[] { p });
 			if (switched) Dispatch("OnMasterClientSwitched", new object[] { masterClient });
+			others.Remove(id);
+			room.count = others.Count + 1;
+			Dispatch("OnPhotonPlayerDisconnected", new object[] { p });
 			break;
 		}
 		case PhotonLink.PLAYER_PROPS: {
