@@ -5,12 +5,11 @@
 // Usage: Peer <data dir> <seconds> <how it enters a room> [parts...]
 //   entering: "create" (nationwide lobby, Create, 3 months), "join" (nationwide lobby, tap the first listed room),
 //             "phrase:<text>" (passphrase lobby: join that room, or create it for 3 months)
-//   parts:    "ready" (press ready once a second player is seated), "play" (play its turns and stop at a yaku,
-//             or with "koikoi" go on at each), "board" (say the field at the start of each turn),
+//   parts:    "ready" (press ready once a second player is seated), "play" (play its turns and stop at a yaku),
 //             "rematch" (take the rematch when it is offered),
 //             "stamp" (push a stamp every second once seated with a second player)
 // Lines: "title", "room <name>", "state <GameController state>", "seat <own player state>", "players <n>", "stamp",
-//        "rematch", "board <round>/<turn> <field cards>". PEER_DEBUG=1 makes it a development build (the game's debug log on standard error).
+//        "rematch". PEER_DEBUG=1 makes it a development build (the game's debug log on standard error).
 using System;
 using System.Collections;
 using System.Diagnostics;
@@ -37,7 +36,7 @@ public static class Peer
 		if (enter == "create") CreateOnlineRoom();
 		else if (enter == "join") JoinListedRoom();
 		else EnterPhrase(enter.Substring("phrase:".Length));
-		string last = "", seat = "", room = "", board = "";
+		string last = "", seat = "", room = "";
 		int players = 0;
 		double nextStamp = 0;
 		Run(() => {
@@ -52,9 +51,7 @@ public static class Peer
 			if (PhotonNetwork.playerList.Length != players) Say("players " + (players = PhotonNetwork.playerList.Length));
 			bool two = pgm.playerData1 != null && pgm.playerData2 != null;
 			if (args.Contains("ready") && s == "READY" && two) Press(Get(g, "readyConfirmManager"), "readyButton");
-			if (args.Contains("play")) Play(g, !args.Contains("koikoi"));
-			string b = Board(g);
-			if (args.Contains("board") && b != null && b != board) Say(board = b);
+			if (args.Contains("play")) Play(g);
 			var rematch = (Component)Get(g, "rematchConfirmDialog");
 			if (args.Contains("rematch") && rematch.gameObject.activeSelf && ((CommonNGUIButton)Get(rematch, "rematchButton")).GetClickActionEnable())
 			{
@@ -176,19 +173,8 @@ public static class Peer
 		InGame();
 	}
 
-	/// <summary>"board <round>/<turn> <field cards>" while a turn waits for its hand card, else null.</summary>
-	public static string Board(GameController g)
-	{
-		if (!State(g).EndsWith("_TURN") || Get(g, "turnState").ToString() != "HAND_CARD_SELECT") return null;
-		var field = ((FieldCardViewer)Get(g, "fieldCardViewer")).fieldCards.Select(c => c.cardIndex).OrderBy(i => i);
-		return "board " + Get(Get(g, "roundDataManager"), "round") + "/" + Get(g, "turnNum") + " " + string.Join(",", field);
-	}
-
 	/// <summary>The player's part of a turn: tap the first hand card and play it, take the drawn card, and at a yaku stop
 	/// (agari) or go on (koi-koi).</summary>
-	static string thought = "";
-	static int thinking;
-
 	public static void Play(GameController g, bool stop = true)
 	{
 		if (State(g) != "MY_TURN") return;
@@ -200,10 +186,6 @@ public static class Peer
 				if (b.Key.ToString() == (stop ? "AGARI" : "KOIKOI") && ((CommonNGUIButton)b.Value).GetClickActionEnable()) UICamera.Notify(((Component)b.Value).gameObject, "OnClick", null);
 			return;
 		}
-		// A player takes a moment over each card once the turn takes input, as a person would: the master answers a
-		// watcher's request for the board only while a turn waits for its hand card.
-		if (turn != thought || !(bool)Get(g, "canUpdateFlg")) { thought = turn; thinking = 0; }
-		if (++thinking < 10) return;
 		if (turn == "HAND_CARD_SELECT")
 		{
 			var hand = (HandCardViewer)((IDictionary)Get(g, "dicHandViewer"))[GameController.PlayerType.MY];
