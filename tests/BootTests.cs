@@ -89,6 +89,17 @@ public class BootTests : IDisposable
 		World.Click(c);
 	}
 
+	/// <summary>The test's own request to the game server, as this device's user, once answered.</summary>
+	static ConnectObject Send(ConnectObject.ConnectType type, string key, object value)
+	{
+		var c = ConnectObject.CreateObject();
+		c.Init(type);
+		c.SetTypeFormData(key, value);
+		c.Connect(0);
+		Assert.True(Until(() => c.isDone));
+		return c;
+	}
+
 	/// <summary>A new device run through its first boot up to the customer-code dialog: the user exists on the server.</summary>
 	static void NewUser()
 	{
@@ -138,12 +149,7 @@ public class BootTests : IDisposable
 	public void InterruptedMatchWhoseRoomIsGoneIsSettled()
 	{
 		NewUser();
-		var c = ConnectObject.CreateObject();
-		c.Init(ConnectObject.ConnectType.IN_ROOM);
-		c.SetTypeFormData("gt", 11);
-		c.Connect(0);
-		Assert.True(Until(() => c.isDone));
-		Assert.False(c.errorFlg);
+		Assert.False(Send(ConnectObject.ConnectType.IN_ROOM, "gt", 11).errorFlg);
 		GameBattleSaveData.instance.SetLastGameData("room-that-is-gone", Constants.GameMode.ONLINE);
 		GameBattleSaveData.instance.AddBattleUserId("4242");
 		int lives = UserData.instance.userTicketData.hasTicketNum;
@@ -221,11 +227,7 @@ public class BootTests : IDisposable
 	public void ReceiptFinishedAtBootIsNotSentAtTheNextStart()
 	{
 		NewUser();
-		var c = ConnectObject.CreateObject();
-		c.Init(ConnectObject.ConnectType.PREPARE_PURCHASE);
-		c.SetTypeFormData("articleid", 1);
-		c.Connect(0);
-		Assert.True(Until(() => c.isDone));
+		Send(ConnectObject.ConnectType.PREPARE_PURCHASE, "articleid", 1);
 		var records = PurchaseRecordManager.instance;
 		records.Add(new PurchaseRecordManager.PurchaseRecord(1, records.lastTransactionId, "receipt", string.Empty));
 		records.Save();
