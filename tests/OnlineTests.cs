@@ -33,6 +33,7 @@ public class OnlineTests
 
 		public bool Saw(string line) { lock (lines) return lines.Contains(line); }
 		public int Count(string line) { lock (lines) return lines.Count(l => l == line); }
+		public List<string> Lines(string prefix) { lock (lines) return lines.Where(l => l.StartsWith(prefix)).ToList(); }
 		public override string ToString() { lock (lines) lock (errors) return string.Join(" | ", lines) + " [log: " + string.Join(" | ", errors) + "]"; }
 		public void Dispose() { try { p.Kill(); } catch { } p.Dispose(); }
 	}
@@ -135,19 +136,42 @@ public class OnlineTests
 		Assert.True(World.Run(() => PhotonNetwork.playerList.Length == 2 && other.Saw("players 2"), 100000, 60), other.ToString());
 	}
 
-	/// <summary>Job 11: two other clients sit in a nationwide room; this third one taps it in the list, becomes a spectator,
-	/// and sees its place in the queue.</summary>
+	/// <summary>Job 11: two other clients play a nationwide match (the master gives its cards away and goes on at each
+	/// yaku, so mostly the other one wins); this third one taps the room in the list mid-round, becomes a spectator with
+	/// the queue banner and has the players' board at every turn. After the match the loser leaves, the winner stays (the
+	/// new master when the master lost), this client is seated as PLAYER2 and the next match is dealt, with no error on
+	/// any of them.</summary>
 	[Fact]
-	public void ThirdClientOfARoomWatchesWithTheQueueBanner()
+	public void ThirdClientWatchesMidRoundAndIsSeatedNextToTheWinner()
 	{
-		using var first = new Other("create");
-		using var second = new Other("join");
+		using var first = new Other("create", "ready", "play", "lose", "board");
+		using var second = new Other("join", "ready", "play", "board");
 		World.NewDevice();
 		Peer.ToTitle();
-		Assert.True(World.Run(() => second.Saw("seat PLAYER2"), 100000, 60), first + " / " + second);
+		Assert.True(World.Run(() => second.Lines("board 1/").Count >= 2, 100000, 60), first + " / " + second);
 		Peer.JoinListedRoom();
 		Assert.True(World.Run(() => Pgm().myPlayerData != null && Pgm().myPlayerData.isSpectator() && World.Screen().Contains("あなたは1番目の観戦者です"), 100000, 60), World.Screen().Replace("\n", " ") + " / " + Pgm().myPlayerData?.state);
-		Assert.Equal(3, PhotonNetwork.playerList.Length);
+		var g = Game();
+		var boards = new List<string>();
+		bool ended() => first.Saw("state LEAVE_GAME") || second.Saw("state LEAVE_GAME");
+		Assert.True(World.Run(() => {
+			string b = Peer.Board(g);
+			if (b != null && !boards.Contains(b)) boards.Add(b);
+			return ended() && (Pgm().myPlayerData.isPlayer() || first.Saw("state LEAVE_GAME") && second.Saw("state LEAVE_GAME"));
+		}, int.MaxValue, 300), Peer.State(g) + " / " + first + " / " + second);
+		var played = first.Lines("board ").Concat(second.Lines("board ")).ToList();
+		Assert.Contains(boards, b => b.StartsWith("board 3/"));		// followed to the last round
+		Assert.All(boards, b => Assert.Contains(b, played));
+		if (first.Saw("state LEAVE_GAME") && second.Saw("state LEAVE_GAME")) return;	// a drawn match: both players leave
+		Assert.Equal("PLAYER2", Pgm().myPlayerData.state.ToString());
+		var winner = first.Saw("state LEAVE_GAME") ? second : first;
+		Assert.True(World.Run(() => {
+			if (Peer.State(g) == "READY") Peer.Press(Peer.Get(g, "readyConfirmManager"), "readyButton");
+			return Peer.State(g) == "DEAL" && winner.Count("state DEAL") == 4;
+		}, int.MaxValue, 60), Peer.State(g) + " / " + first + " / " + second);
+		Assert.DoesNotContain("ロビーに戻ります", World.Screen());
+		Assert.False(winner.Saw("state VIEW_MESSAGE"), winner.ToString());
+		Assert.False(World.Logged("Exception"));
 	}
 
 	/// <summary>Job 12: the other player pushes stamps (its stamp button); they are shown here, unless "show stamps" is off.</summary>

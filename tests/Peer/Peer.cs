@@ -5,11 +5,12 @@
 // Usage: Peer <data dir> <seconds> <how it enters a room> [parts...]
 //   entering: "create" (nationwide lobby, Create, 3 months), "join" (nationwide lobby, tap the first listed room),
 //             "phrase:<text>" (passphrase lobby: join that room, or create it for 3 months)
-//   parts:    "ready" (press ready once a second player is seated), "play" (play its turns and stop at a yaku),
+//   parts:    "ready" (press ready once a second player is seated), "play" (play its turns and stop at a yaku,
+//             or with "lose" take nothing where it can and go on at each yaku), "board" (say the field at the start of each turn),
 //             "rematch" (take the rematch when it is offered),
 //             "stamp" (push a stamp every second once seated with a second player)
 // Lines: "title", "room <name>", "state <GameController state>", "seat <own player state>", "players <n>", "stamp",
-//        "rematch". PEER_DEBUG=1 makes it a development build (the game's debug log on standard error).
+//        "rematch", "board <round>/<turn> <field cards>". PEER_DEBUG=1 makes it a development build (the game's debug log on standard error).
 using System;
 using System.Collections;
 using System.Diagnostics;
@@ -28,6 +29,7 @@ public static class Peer
 		Application.persistentDataPath = System.IO.Path.GetFullPath(args[0]);
 		limit = double.Parse(args[1], System.Globalization.CultureInfo.InvariantCulture);
 		Host.paced = false;
+		think = 0.5;
 		UnityEngine.Debug.isDebugBuild = Environment.GetEnvironmentVariable("PEER_DEBUG") == "1";
 		Program.Register();
 		ToTitle();
@@ -36,7 +38,7 @@ public static class Peer
 		if (enter == "create") CreateOnlineRoom();
 		else if (enter == "join") JoinListedRoom();
 		else EnterPhrase(enter.Substring("phrase:".Length));
-		string last = "", seat = "", room = "";
+		string last = "", seat = "", room = "", board = "";
 		int players = 0;
 		double nextStamp = 0;
 		Run(() => {
@@ -51,7 +53,9 @@ public static class Peer
 			if (PhotonNetwork.playerList.Length != players) Say("players " + (players = PhotonNetwork.playerList.Length));
 			bool two = pgm.playerData1 != null && pgm.playerData2 != null;
 			if (args.Contains("ready") && s == "READY" && two) Press(Get(g, "readyConfirmManager"), "readyButton");
-			if (args.Contains("play")) Play(g);
+			if (args.Contains("play")) Play(g, !args.Contains("lose"), args.Contains("lose"));
+			string b = Board(g);
+			if (args.Contains("board") && b != null && b != board) Say(board = b);
 			var rematch = (Component)Get(g, "rematchConfirmDialog");
 			if (args.Contains("rematch") && rematch.gameObject.activeSelf && ((CommonNGUIButton)Get(rematch, "rematchButton")).GetClickActionEnable())
 			{
@@ -173,9 +177,20 @@ public static class Peer
 		InGame();
 	}
 
-	/// <summary>The player's part of a turn: tap the first hand card and play it, take the drawn card, and at a yaku stop
-	/// (agari) or go on (koi-koi).</summary>
-	public static void Play(GameController g, bool stop = true)
+	/// <summary>"board <round>/<turn> <field cards>" while a turn waits for its hand card, else null.</summary>
+	public static string Board(GameController g)
+	{
+		if (!State(g).EndsWith("_TURN") || Get(g, "turnState").ToString() != "HAND_CARD_SELECT") return null;
+		var field = ((FieldCardViewer)Get(g, "fieldCardViewer")).fieldCards.Select(c => c.cardIndex).OrderBy(i => i);
+		return "board " + Get(Get(g, "roundDataManager"), "round") + "/" + Get(g, "turnNum") + " " + string.Join(",", field);
+	}
+
+	/// <summary>The player's part of a turn: tap the first hand card (or, giving away, the first that takes nothing) and
+	/// play it, take the drawn card, and at a yaku stop (agari) or go on (koi-koi).</summary>
+	static string thought = "";
+	static double since, think;
+
+	public static void Play(GameController g, bool stop = true, bool giveAway = false)
 	{
 		if (State(g) != "MY_TURN") return;
 		string turn = Get(g, "turnState").ToString();
@@ -186,11 +201,17 @@ public static class Peer
 				if (b.Key.ToString() == (stop ? "AGARI" : "KOIKOI") && ((CommonNGUIButton)b.Value).GetClickActionEnable()) UICamera.Notify(((Component)b.Value).gameObject, "OnClick", null);
 			return;
 		}
+		// A peer takes a moment over each card once the turn takes input, as a person would: the master answers a
+		// watcher's request for the board only while a turn waits for its hand card, and a move that crosses that
+		// answer is lost to the watcher.
+		if (turn != thought || !(bool)Get(g, "canUpdateFlg")) { thought = turn; since = clock.Elapsed.TotalSeconds; }
+		if (turn == "HAND_CARD_SELECT" && clock.Elapsed.TotalSeconds - since < think) return;
 		if (turn == "HAND_CARD_SELECT")
 		{
 			var hand = (HandCardViewer)((IDictionary)Get(g, "dicHandViewer"))[GameController.PlayerType.MY];
 			if (hand.cards.Count == 0) return;
-			CardObject c = hand.cards[0];
+			var field = (FieldCardViewer)Get(g, "fieldCardViewer");
+			CardObject c = giveAway ? hand.cards.FirstOrDefault(h => field.GetMatchingFieldCardList(h).Count == 0) ?? hand.cards[0] : hand.cards[0];
 			g.OnInputEventSelectHandCard(c);
 			g.OnInputEventTakeOutCard(c, c, GameController.TakeOutType.TAKEOUT_TYPE_SELECT);
 		}
