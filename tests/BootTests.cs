@@ -52,19 +52,6 @@ public class BootTests : IDisposable
 		Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + World.port);
 	}
 
-	/// <summary>Runs frames until cond holds, for up to 30 s of real time: the network answers in real time,
-	/// and a loaded machine can take longer than World.Run's frame budget.</summary>
-	static bool Until(Func<bool> cond)
-	{
-		var clock = System.Diagnostics.Stopwatch.StartNew();
-		while (!World.Run(cond, 30))
-		{
-			if (clock.Elapsed.TotalSeconds > 30) return false;
-			Thread.Sleep(5);
-		}
-		return true;
-	}
-
 	static List<Request> Sent(string path) { lock (sent) return sent.Where(r => r.Path == path).ToList(); }
 
 	static Func<Request, byte[]> OnBoot(byte[] reply) => r => r.Path == "boot/top" ? reply : null;
@@ -80,25 +67,7 @@ public class BootTests : IDisposable
 		return World.Find<BootController>();
 	}
 
-	static void RunTo(BootController boot, string state) => Assert.True(Until(() => World.State(boot) == state), "stuck at " + World.State(boot));
-
-	/// <summary>Waits until the widget takes taps (shown, collider on), then taps it.</summary>
-	static void Tap(Component c)
-	{
-		Assert.True(Until(() => c.gameObject.activeInHierarchy && c.GetComponent<Collider>().enabled));
-		World.Click(c);
-	}
-
-	/// <summary>The test's own request to the game server, as this device's user, once answered.</summary>
-	static ConnectObject Send(ConnectObject.ConnectType type, string key, object value)
-	{
-		var c = ConnectObject.CreateObject();
-		c.Init(type);
-		c.SetTypeFormData(key, value);
-		c.Connect(0);
-		Assert.True(Until(() => c.isDone));
-		return c;
-	}
+	static void RunTo(BootController boot, string state) => Assert.True(World.Run(() => World.State(boot) == state), "stuck at " + World.State(boot));
 
 	/// <summary>A new device run through its first boot up to the customer-code dialog: the user exists on the server.</summary>
 	static void NewUser()
@@ -114,7 +83,7 @@ public class BootTests : IDisposable
 		World.NewDevice();
 		Application.LoadLevel("Boot");
 		var boot = (BootController)null;
-		Assert.True(Until(() => (boot = World.Find<BootController>()) != null && World.State(boot) == "VIEW_INHERIT_CODE"));
+		Assert.True(World.Run(() => (boot = World.Find<BootController>()) != null && World.State(boot) == "VIEW_INHERIT_CODE"));
 		World.Frames(30);
 		Assert.NotEqual("-1", UserData.instance.userInfo.userId);
 		Assert.False(string.IsNullOrEmpty(UserData.instance.inheritCode));
@@ -149,14 +118,14 @@ public class BootTests : IDisposable
 	public void InterruptedMatchWhoseRoomIsGoneIsSettled()
 	{
 		NewUser();
-		Assert.False(Send(ConnectObject.ConnectType.IN_ROOM, "gt", 11).errorFlg);
+		Assert.False(World.Send(ConnectObject.ConnectType.IN_ROOM, "gt", 11).errorFlg);
 		GameBattleSaveData.instance.SetLastGameData("room-that-is-gone", Constants.GameMode.ONLINE);
 		GameBattleSaveData.instance.AddBattleUserId("4242");
 		int lives = UserData.instance.userTicketData.hasTicketNum;
 
 		var boot = StartBoot();
 		var states = new HashSet<string>();
-		Assert.True(Until(() => { states.Add(World.State(boot) ?? ""); return Application.loadedLevelName == "Title"; }));
+		Assert.True(World.Run(() => { states.Add(World.State(boot) ?? ""); return Application.loadedLevelName == "Title"; }));
 		Assert.Contains("CHECK_IN_ROOM", states);
 		var leave = Assert.Single(Sent("lr/top"));
 		Assert.Equal(("11", "4", "4242"), (leave.Str("gt"), leave.Str("result"), leave.Str("oppid")));
@@ -174,10 +143,10 @@ public class BootTests : IDisposable
 		var boot = StartBoot();
 		RunTo(boot, "CONNECT_VIEW_GIFT");
 		var dialog = (CommonNGUIDialog)World.Get(boot, "messageDialog");
-		Assert.True(Until(() => World.Screen().Contains("ライフ3個をプレゼント！")));
+		Assert.True(World.Run(() => World.Screen().Contains("ライフ3個をプレゼント！")));
 		World.Frames(60);
 		Assert.Empty(Sent("gift/receive"));
-		Tap(dialog);
+		World.Tap(dialog);
 		RunTo(boot, "VIEW_INHERIT_CODE");
 		Assert.Equal("31", Assert.Single(Sent("gift/receive")).Str("giftid"));
 		Assert.False(dialog.showFlg);
@@ -196,10 +165,10 @@ public class BootTests : IDisposable
 		var close = (CommonNGUIButton)World.Get(dialog, "confirmButton");
 		foreach (var text in new[] { "新しい役が増えました", "あなた宛てのお知らせ" })
 		{
-			Assert.True(Until(() => World.Screen().Contains(text)));
+			Assert.True(World.Run(() => World.Screen().Contains(text)));
 			World.Frames(60);
 			Assert.Empty(Sent("trigger/rnews"));
-			Tap(close);
+			World.Tap(close);
 		}
 		RunTo(boot, "VIEW_INHERIT_CODE");
 		Assert.Equal("7", Assert.Single(Sent("trigger/rnews")).Str("newsid"));
@@ -214,11 +183,11 @@ public class BootTests : IDisposable
 		var dialog = World.Find<NGUIInheritCodeDialog>();
 		string code = UserData.instance.inheritCode;
 		Assert.False(World.Logged(code));
-		Tap((Component)World.Get(dialog, "mailSp"));
+		World.Tap((Component)World.Get(dialog, "mailSp"));
 		Assert.True(World.Logged("Application.OpenURL: mailto:"));
 		Assert.True(World.Logged(code));
-		Tap((Component)World.Get(dialog, "backButton"));
-		Assert.True(Until(() => Application.loadedLevelName == "Title"));
+		World.Tap((Component)World.Get(dialog, "backButton"));
+		Assert.True(World.Run(() => Application.loadedLevelName == "Title"));
 	}
 
 	// Job 1's stored receipts: one finished at a start is removed from the device's save, so the next
@@ -227,12 +196,12 @@ public class BootTests : IDisposable
 	public void ReceiptFinishedAtBootIsNotSentAtTheNextStart()
 	{
 		NewUser();
-		Send(ConnectObject.ConnectType.PREPARE_PURCHASE, "articleid", 1);
+		World.Send(ConnectObject.ConnectType.PREPARE_PURCHASE, "articleid", 1);
 		var records = PurchaseRecordManager.instance;
 		records.Add(new PurchaseRecordManager.PurchaseRecord(1, records.lastTransactionId, "receipt", string.Empty));
 		records.Save();
 		StartBoot();
-		Assert.True(Until(() => Application.loadedLevelName == "Title"));
+		Assert.True(World.Run(() => Application.loadedLevelName == "Title"));
 		Assert.Single(Sent("pc/top"));
 
 		string data = Application.persistentDataPath;		// the app started again on this device
@@ -240,7 +209,7 @@ public class BootTests : IDisposable
 		Application.persistentDataPath = data;
 		UseResponder();
 		StartBoot();
-		Assert.True(Until(() => Application.loadedLevelName == "Title"));
+		Assert.True(World.Run(() => Application.loadedLevelName == "Title"));
 		Assert.Empty(Sent("pc/top"));
 	}
 
@@ -253,12 +222,12 @@ public class BootTests : IDisposable
 		Debug.LogError("NullReferenceException in a test scene");
 		Assert.True(MyBugReporterManager.instance.ExistErrorLog());
 		StartBoot();
-		Assert.True(Until(() => Sent("log/error").Any() || Application.loadedLevelName != "Boot"));
+		Assert.True(World.Run(() => Sent("log/error").Any() || Application.loadedLevelName != "Boot"));
 		Assert.Equal("Boot", Application.loadedLevelName);
 		var report = Assert.Single(Sent("log/error"));
 		Assert.Equal(UserData.instance.userInfo.userId, report.Str("userid"));
 		Assert.Contains("NullReferenceException in a test scene", report.Str("error"));
-		Assert.True(Until(() => Application.loadedLevelName == "Title"));
+		Assert.True(World.Run(() => Application.loadedLevelName == "Title"));
 		Assert.False(MyBugReporterManager.instance.ExistErrorLog());
 	}
 
@@ -274,20 +243,11 @@ public class BootTests : IDisposable
 		int now = (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds();
 		UseResponder(OnBoot(new Reply().Set(Reply.CONSTANTS, Sections.Constants())
 			.Set(Reply.TICKET, Ticket(2, now - secondsSinceLastRecovery, now)).ToBytes()));
-		Connect(ConnectObject.ConnectType.BOOT);
+		World.Send(ConnectObject.ConnectType.BOOT);
 		Assert.Equal(2, UserData.instance.userTicketData.hasTicketNum);
 		// What the Title's user panel does every frame.
 		UserData.instance.userTicketData.UpdateRecoveryTime();
 		Assert.Equal(lives, UserData.instance.userTicketData.hasTicketNum);
-	}
-
-	static ConnectObject Connect(ConnectObject.ConnectType type)
-	{
-		var c = ConnectObject.CreateObject();
-		c.Init(type);
-		c.Connect(0);
-		Assert.True(Until(() => c.isDone));
-		return c;
 	}
 
 	// The rule of ParseResponse on the stop codes: maintenance of type NONE still reads the sections
@@ -304,7 +264,7 @@ public class BootTests : IDisposable
 		if (code == 900) head.Sized(1, new Buf().U8(maintenanceType).Str("2030-01-01 00:00").Str("2030-01-01 06:00"));
 		if (code == 901) head.Sized(1, new Buf().Str("9.9.9"));
 		UseResponder(OnBoot(Bytes(head, new Reply().Set(Reply.INHERIT_CODE, new Buf().Str("SECTIONREAD")))));
-		var c = Connect(ConnectObject.ConnectType.BOOT);
+		var c = World.Send(ConnectObject.ConnectType.BOOT);
 		Assert.Equal((parsed, error), (c.responseCode, c.errorFlg));
 		Assert.Equal(!error, UserData.instance.inheritCode == "SECTIONREAD");
 		if (code == 900) Assert.Equal((MaintenanceData.Type)maintenanceType, MaintenanceData.instance.type);

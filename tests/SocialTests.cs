@@ -34,11 +34,7 @@ public class SocialTests
 
 	static ConnectObject Send(ConnectObject.ConnectType type, params object[] fields)
 	{
-		var c = ConnectObject.CreateObject();
-		c.Init(type);
-		for (int i = 0; i < fields.Length; i += 2) c.SetTypeFormData((string)fields[i], fields[i + 1]);
-		c.Connect(0);
-		Assert.True(World.Run(() => c.isDone));
+		var c = World.Send(type, fields);
 		Assert.False(c.errorFlg, type + " failed: " + c.responseCode);
 		return c;
 	}
@@ -74,13 +70,6 @@ public class SocialTests
 		return c;
 	}
 
-	/// <summary>The player's tap, once the widget is shown and takes taps.</summary>
-	static void Tap(Component c)
-	{
-		Assert.True(World.Run(() => c.gameObject.activeInHierarchy && c.GetComponent<Collider>()?.enabled != false), "not tappable: " + c.name);
-		World.Click(c);
-	}
-
 	static Component Field(object o, string name) => (Component)World.Get(o, name);
 
 	/// <summary>The button under root whose caption is the given image.</summary>
@@ -91,20 +80,20 @@ public class SocialTests
 	}
 
 	static void TapTitleButton(TitleController title, TitleBottomButton.ButtonType type) =>
-		Tap(((IDictionary)World.Get(title, "dicBottomButton"))[type] as Component);
+		World.Tap(((IDictionary)World.Get(title, "dicBottomButton"))[type] as Component);
 
 	/// <summary>Moves a select dialog right to the index, then decides.</summary>
 	static void Choose(CommonNGUISelectDialog d, int index)
 	{
 		var right = Field(((IDictionary)World.Get(d, "dicArrow"))[CommonNGUIArrowObject.ArrowType.RIGHT], "arrowSp");
-		for (int i = 0; d.GetIndex() != index && i < 10; i++) Tap(right);
+		for (int i = 0; d.GetIndex() != index && i < 10; i++) World.Tap(right);
 		Assert.Equal(index, d.GetIndex());
-		Tap(d.GetSelectButton());
+		World.Tap(d.GetSelectButton());
 	}
 
 	static FriendLobbyController ToFriendLobby(TitleController title)
 	{
-		Tap(Field(title, "startButton"));
+		World.Tap(Field(title, "startButton"));
 		Choose((CommonNGUISelectDialog)World.Get(title, "selectViewer"), 2);
 		return Scene<FriendLobbyController>("LT_WAIT");
 	}
@@ -119,17 +108,17 @@ public class SocialTests
 	static void SeeMessage<T>(T c, string dialogField, string text) where T : MonoBehaviour
 	{
 		Assert.True(World.Run(() => World.State(c) == "MESSAGE_DIALOG" && World.Screen().Contains(text)), "no message " + text + " in:\n" + World.Screen());
-		Tap(Field(c, dialogField));
+		World.Tap(Field(c, dialogField));
 		Assert.True(World.Run(() => World.State(c) != "MESSAGE_DIALOG"));
 	}
 
 	static void Search(FriendController f, string code)
 	{
-		Tap(Field(f, "searchButton"));
+		World.Tap(Field(f, "searchButton"));
 		var dialog = (FriendSearchDialog)World.Get(f, "searchDialog");
 		World.Run(() => World.State(f) == "SEARCH_DIALOG");
 		((UIInput)World.Get(dialog, "uiCodeInput")).value = code;
-		Tap(Button(dialog, CommonNGUIButton.ImageIndex.KENSAKU));
+		World.Tap(Button(dialog, CommonNGUIButton.ImageIndex.KENSAKU));
 	}
 
 	/// <summary>A Photon client of another device holding a friend room in the friend lobby, open while the TcpClient is.</summary>
@@ -185,11 +174,11 @@ public class SocialTests
 		Assert.True(PhotonNetwork.insideLobby);
 		Assert.NotNull(FriendDataManager.instance.GetFrinedData(friend.id));		// GET_FLIEND_LIST applied
 
-		Tap(Field(lobby, "buttonCreateRoom"));
-		Tap(((CommonNGUISelectDialog)World.Get(lobby, "selectDialog")).GetSelectButton());		// 3 months
+		World.Tap(Field(lobby, "buttonCreateRoom"));
+		World.Tap(((CommonNGUISelectDialog)World.Get(lobby, "selectDialog")).GetSelectButton());		// 3 months
 		var invite = (FriendLobbySelectFriendDialog)World.Get(lobby, "selectFriendDialog");
 		Assert.Equal(new[] { friend.id }, invite.GetActiveUserIdList());
-		Tap(Button(invite, CommonNGUIButton.ImageIndex.KETTEI));
+		World.Tap(Button(invite, CommonNGUIButton.ImageIndex.KETTEI));
 
 		Assert.True(World.Run(() => Application.loadedLevelName == "Game"));
 		Assert.Equal(new[] { friend.id, me }, Permitted(PhotonNetwork.room));
@@ -235,14 +224,14 @@ public class SocialTests
 		Component Row(User u) => Field(rows.First(r => ((UserInfoData)World.Get(r, "userInfo")).userId == u.id), "actionButton");
 		var dialog = World.Get(result, "userInfoDialog");
 
-		Tap(Row(a));
-		Tap(Field(dialog, "actionButton"));
+		World.Tap(Row(a));
+		World.Tap(Field(dialog, "actionButton"));
 		SeeMessage(result, "msgDialog", "友達申請をしました。");
 		Assert.Equal(Constants.FriendState.REQUEST, FriendDataManager.instance.GetFrinedData(a.id)?.friendState);
 
 		Scene<ResultController>("WAIT");
-		Tap(Row(b));
-		Tap(Field(dialog, "blockButton"));
+		World.Tap(Row(b));
+		World.Tap(Field(dialog, "blockButton"));
 		SeeMessage(result, "msgDialog", "ブロックしました。");
 		Assert.Equal(Constants.BlockState.OWN, FriendDataManager.instance.GetFrinedData(b.id)?.blockState);
 	}
@@ -260,19 +249,19 @@ public class SocialTests
 		Search(f, other.code);
 		Assert.True(World.Run(() => World.State(f) == "REQUEST_DIALOG"));
 		Assert.Contains(other.name, World.Screen());
-		Tap(Button((Component)World.Get(f, "requestDialog"), CommonNGUIButton.ImageIndex.SINSEI));
+		World.Tap(Button((Component)World.Get(f, "requestDialog"), CommonNGUIButton.ImageIndex.SINSEI));
 		SeeMessage(f, "msgDialog", "友達申請をしました。");
 		Assert.Equal(Constants.FriendState.REQUEST, FriendDataManager.instance.GetFrinedData(other.id)?.friendState);
 
 		Assert.Equal(200, As(other.id, "friend/apply", "friendid", me));		// the other user accepts
 		Scene<FriendController>("WAIT");
-		Tap(Field(f, "backButton"));
+		World.Tap(Field(f, "backButton"));
 		f = ToFriend(Scene<TitleController>("WAIT"), "MESSAGE_DIALOG");
 		SeeMessage(f, "msgDialog", "1人が友達申請を\n承認してくれました。");
 		Assert.Equal(Constants.FriendState.OK, FriendDataManager.instance.GetFrinedData(other.id)?.friendState);
 
-		Tap(UnityEngine.Object.FindObjectsOfType<NGUIUserIcon>().First(i => i.userId == other.id && i.GetComponentInParent<FriendScrollContainer>() != null));
-		Tap(Button((Component)World.Get(f, "profileDialog"), CommonNGUIButton.ImageIndex.KAIJYO));
+		World.Tap(UnityEngine.Object.FindObjectsOfType<NGUIUserIcon>().First(i => i.userId == other.id && i.GetComponentInParent<FriendScrollContainer>() != null));
+		World.Tap(Button((Component)World.Get(f, "profileDialog"), CommonNGUIButton.ImageIndex.KAIJYO));
 		SeeMessage(f, "msgDialog", "友達を解除しました。");
 		Assert.NotEqual(Constants.FriendState.OK, FriendDataManager.instance.GetFrinedData(other.id)?.friendState);
 	}
@@ -284,13 +273,13 @@ public class SocialTests
 		var f = ToFriend(ToTitle());
 
 		Search(f, other.code);
-		Tap(Button((Component)World.Get(f, "requestDialog"), CommonNGUIButton.ImageIndex.BLOCK));
+		World.Tap(Button((Component)World.Get(f, "requestDialog"), CommonNGUIButton.ImageIndex.BLOCK));
 		SeeMessage(f, "msgDialog", "ブロックしました。");
 		Assert.Equal(new[] { other.id }, FriendDataManager.instance.GetBlockList().Select(d => d.userId));
 
-		Tap(Field(World.Get(f, "tabViewer"), "rightTabSp"));
-		Tap(UnityEngine.Object.FindObjectsOfType<NGUIUserIcon>().First(i => i.userId == other.id && i.GetComponentInParent<FriendScrollContainer>() != null));
-		Tap(Button((Component)World.Get(f, "profileDialog"), CommonNGUIButton.ImageIndex.KAIJYO));
+		World.Tap(Field(World.Get(f, "tabViewer"), "rightTabSp"));
+		World.Tap(UnityEngine.Object.FindObjectsOfType<NGUIUserIcon>().First(i => i.userId == other.id && i.GetComponentInParent<FriendScrollContainer>() != null));
+		World.Tap(Button((Component)World.Get(f, "profileDialog"), CommonNGUIButton.ImageIndex.KAIJYO));
 		SeeMessage(f, "msgDialog", "ブロックを解除しました。");
 		Assert.Empty(FriendDataManager.instance.GetBlockList());
 	}
@@ -312,7 +301,7 @@ public class SocialTests
 		{
 			Scene<FriendController>("WAIT");
 			Search(f, target.code);
-			Tap(Button((Component)World.Get(f, "requestDialog"), CommonNGUIButton.ImageIndex.SINSEI));
+			World.Tap(Button((Component)World.Get(f, "requestDialog"), CommonNGUIButton.ImageIndex.SINSEI));
 			SeeMessage(f, "msgDialog", text);
 			Assert.Null(FriendDataManager.instance.GetFrinedData(target.id));
 		}
@@ -332,8 +321,8 @@ public class SocialTests
 		foreach (var (icon, scheme) in new[] { ("lineIcon", "line://msg/text/"), ("twIcon", "https://twitter.com/intent/tweet?text="), ("mailIcon", "mailto:?subject=") })
 		{
 			Scene<FriendController>("WAIT");
-			Tap(Button((Component)World.Get(f, "myInfoViewer"), CommonNGUIButton.ImageIndex.SYOUTAI));
-			Tap(Field(dialog, icon));
+			World.Tap(Button((Component)World.Get(f, "myInfoViewer"), CommonNGUIButton.ImageIndex.SYOUTAI));
+			World.Tap(Field(dialog, icon));
 			Assert.True(World.Logged("Application.OpenURL: " + scheme), icon + " opened nothing");
 			lock (World.log) Assert.Contains(code, World.log.Last(l => l.Contains("Application.OpenURL: " + scheme)));
 		}
@@ -346,7 +335,7 @@ public class SocialTests
 	{
 		TapTitleButton(title, TitleBottomButton.ButtonType.RANKING);
 		var ranking = Scene<RankingController>("SELECT_CATEGORY");
-		Tap(((CommonNGUISelectDialog)World.Get(ranking, "selectViewer")).GetSelectButton());
+		World.Tap(((CommonNGUISelectDialog)World.Get(ranking, "selectViewer")).GetSelectButton());
 		Scene<RankingController>("VIEW_RANKING");
 		return (ranking, (IDictionary)World.Get(World.Get(ranking, "scrollViewer"), "dicContainers"));
 	}
@@ -361,7 +350,7 @@ public class SocialTests
 		Assert.Contains(second.name, World.Screen());
 		Assert.True(int.Parse(((Component)rows[first.id]).name) < int.Parse(((Component)rows[second.id]).name));		// rank*10+1
 
-		Tap(Field(rows[second.id], "recordButton"));
+		World.Tap(Field(rows[second.id], "recordButton"));
 		Assert.True(World.Run(() => Application.loadedLevelName == "Record"));
 		Assert.Equal(second.id, World.Get(Scene<RecordController>("WAIT"), "targetUserId"));
 	}
@@ -373,7 +362,7 @@ public class SocialTests
 		var other = NewUser("Yuki", (1, 700000), (1, 20), (2, 0));
 		Send(ConnectObject.ConnectType.SAVE_GAME_DATA, "gamedata", Util.Serialize(w => { w.Write(1); w.Write((int)GameCommonData.Type.FRIEND_REQUEST_NUM); w.Write(7); }));
 		var (ranking, rows) = ToRanking(ToTitle());
-		Tap(Field(rows[other.id], "recordButton"));
+		World.Tap(Field(rows[other.id], "recordButton"));
 		Scene<RecordController>("WAIT");
 		Assert.Contains(other.name, World.Screen());
 		Assert.Equal(2, RecordRow("全国 総合対戦 勝利回数"));

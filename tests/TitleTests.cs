@@ -11,13 +11,6 @@ public class TitleTests
 
 	// ---- helpers ----
 
-	/// <summary>Runs frames until the component can be touched, then taps it.</summary>
-	static void Press(Component c)
-	{
-		Assert.True(World.Run(() => c.gameObject.activeInHierarchy && (c.GetComponent<Collider>() == null || c.GetComponent<Collider>().enabled)), "not touchable: " + c.name);
-		World.Click(c);
-	}
-
 	static T F<T>(object o, string field) => (T)World.Get(o, field);
 
 	static TitleController title;
@@ -45,28 +38,17 @@ public class TitleTests
 	static TitleController ToTitle(bool debug = false, int loseLives = 0)
 	{
 		Boot(debug);
-		for (int i = 0; i < loseLives; i++) Call(ConnectObject.ConnectType.DEBUG_DELETE_TICKET);
-		Press(F<CommonNGUIButton>(World.Find<NGUIInheritCodeDialog>(), "backButton"));
+		for (int i = 0; i < loseLives; i++) World.Send(ConnectObject.ConnectType.DEBUG_DELETE_TICKET);
+		World.Tap(F<CommonNGUIButton>(World.Find<NGUIInheritCodeDialog>(), "backButton"));
 		Assert.True(World.Run(() => Application.loadedLevelName == "Title" && (title = World.Find<TitleController>()) != null
 			&& TitleState() != "INIT" && TitleState() != "CONNECT_LOG"));
 		return title;
 	}
 
-	/// <summary>The test's own request to the game server, as this device's user.</summary>
-	static ConnectObject Call(ConnectObject.ConnectType type, params (string key, object value)[] form)
-	{
-		var c = ConnectObject.CreateObject();
-		c.Init(type);
-		foreach (var f in form) c.SetTypeFormData(f.key, f.value);
-		c.Connect(3);
-		Assert.True(World.Run(() => c.isDone));
-		return c;
-	}
-
 	static void TitleBottom(TitleBottomButton.ButtonType type)
 	{
 		var buttons = F<IDictionary>(title, "dicBottomButton");
-		Press((TitleBottomButton)buttons[type]);
+		World.Tap((TitleBottomButton)buttons[type]);
 	}
 
 	static OptionController ToOption(bool debug = false)
@@ -114,9 +96,9 @@ public class TitleTests
 	{
 		ToOption();
 		Assert.True((bool)OptionData.instance.GetOptionParam(OptionData.OptionType.VIBRATION));
-		Press(F<CommonNGUIButton>(Row("振動"), "offClickButton"));
-		Press(F<CommonNGUIButton>(Row("手札の公開"), "offClickButton"));
-		Press(F<CommonNGUIButton>(Row("お問い合わせ"), "execButton"));
+		World.Tap(F<CommonNGUIButton>(Row("振動"), "offClickButton"));
+		World.Tap(F<CommonNGUIButton>(Row("手札の公開"), "offClickButton"));
+		World.Tap(F<CommonNGUIButton>(Row("お問い合わせ"), "execButton"));
 		Assert.True(World.Logged("Application.OpenURL: mailto:support@game.example"));
 
 		Relaunch();		// reads OPTION_DATA again
@@ -160,7 +142,7 @@ public class TitleTests
 			Assert.True(World.Run(() => TitleState() == "VIEW_MESSAGE" && World.Screen().Contains(message)), message);
 			Assert.Equal(name, UserData.instance.userInfo.userName);
 			Assert.Equal(name, input.value);
-			Press(F<CommonNGUIDialog>(title, "messageDialog"));
+			World.Tap(F<CommonNGUIDialog>(title, "messageDialog"));
 			Assert.True(World.Run(() => TitleState() == "WAIT"));
 		}
 
@@ -177,11 +159,11 @@ public class TitleTests
 		Assert.True(World.Run(() => TitleState() == "WAIT"));
 		var icon = World.Find<NGUISetUserIcon>();
 		int iconVer = UserData.instance.userInfo.iconVer;
-		Press(icon);
-		Press(F<CommonNGUIDialog>(icon, "warningDialog").GetButton("confirm"));
+		World.Tap(icon);
+		World.Tap(F<CommonNGUIDialog>(icon, "warningDialog").GetButton("confirm"));
 		var message = F<CommonNGUIDialog>(icon, "messageDialog");
 		Assert.True(World.Run(() => message.gameObject.activeInHierarchy && World.Screen().Contains("画像の選択が行えない場合には")));
-		Press(message);
+		World.Tap(message);
 		Assert.True(World.Run(() => icon.GetComponent<Collider>().enabled));
 		Assert.Equal(ConnectObject.ResponseCode.ERROR_NONE_DEFINED, F<ConnectObject>(icon, "connector").responseCode);
 		Assert.Equal(iconVer, UserData.instance.userInfo.iconVer);
@@ -191,11 +173,11 @@ public class TitleTests
 	static void EnterInheritCode(string code)
 	{
 		ToOption();
-		Press(F<CommonNGUIButton>(Row("引き継ぎ"), "execButton"));
-		Press(F<CommonNGUIButton>(World.Find<NGUIInheritSelectDialog>(), "inputButton"));
+		World.Tap(F<CommonNGUIButton>(Row("引き継ぎ"), "execButton"));
+		World.Tap(F<CommonNGUIButton>(World.Find<NGUIInheritSelectDialog>(), "inputButton"));
 		var dialog = World.Find<NGUIInheritInputDialog>();
 		F<UIInput>(dialog, "uiInput").value = code;
-		Press(F<CommonNGUIButton>(dialog, "execButton"));
+		World.Tap(F<CommonNGUIButton>(dialog, "execButton"));
 	}
 
 	[Fact]
@@ -220,7 +202,7 @@ public class TitleTests
 		{
 			Boot();
 			code = UserData.instance.inheritCode;
-			Call(ConnectObject.ConnectType.EXEC_INHERIT, ("appid", "another-device"), ("code", code));
+			World.Send(ConnectObject.ConnectType.EXEC_INHERIT, "appid", "another-device", "code", code);
 		}
 		EnterInheritCode(code);
 		string id = UserData.instance.userInfo.userId;
@@ -238,7 +220,7 @@ public class TitleTests
 		var rows = F<IDictionary>(shop, "dicShopViewContainers").Values.Cast<object>().ToList();
 		Assert.Equal(new[] { "jp.zensatra.hfvs.life03", "jp.zensatra.hfvs.life15", "jp.zensatra.hfvs.life30" }, rows.Select(r => F<ServerShopData>(r, "shopData").productCode));
 		int lives = Lives;
-		Press(F<CommonNGUIButton>(rows[0], "buyButton"));
+		World.Tap(F<CommonNGUIButton>(rows[0], "buyButton"));
 		Assert.True(World.Run(() => TitleState() == "VIEW_MESSAGE" && World.Screen().Contains(STORE_FAIL)));
 		Assert.NotEmpty(PurchaseRecordManager.instance.lastTransactionId);
 		Assert.Equal(lives, Lives);
@@ -250,9 +232,9 @@ public class TitleTests
 		ToTitle(loseLives: 1);
 		Assert.True(World.Run(() => TitleState() == "WAIT"));
 		int lives = Lives;
-		Press(F<CommonNGUIButton>(title, "presentButton"));
+		World.Tap(F<CommonNGUIButton>(title, "presentButton"));
 		var dialog = World.Find<TitleAdMovieDialog>();
-		Press(F<CommonNGUIButton>(dialog, "viewButton"));
+		World.Tap(F<CommonNGUIButton>(dialog, "viewButton"));
 		Assert.True(World.Run(() => World.Screen().Contains("ライフを1個付与しました。")));
 		Assert.Equal(lives + 1, Lives);
 	}
@@ -263,7 +245,7 @@ public class TitleTests
 		ToTitle(loseLives: 3);
 		Assert.Equal("VIEW_REVIEW", TitleState());
 		int lives = Lives;
-		Press(F<CommonNGUIButton>(World.Find<TitleReviewDialog>(), "confirmButton"));
+		World.Tap(F<CommonNGUIButton>(World.Find<TitleReviewDialog>(), "confirmButton"));
 		Assert.True(World.Run(() => World.Screen().Contains("ライフを3個付与しました。")));
 		Assert.True(World.Logged("Application.OpenURL: market://"));
 		Assert.Equal(lives + 3, Lives);
@@ -293,15 +275,15 @@ public class TitleTests
 	{
 		ToTitle();
 		Assert.True(World.Run(() => TitleState() == "WAIT"));
-		Press(F<CommonNGUIButton>(title, "startButton"));
+		World.Tap(F<CommonNGUIButton>(title, "startButton"));
 		var select = F<CommonNGUISelectDialog>(title, "selectViewer");
 		var arrows = F<IDictionary>(select, "dicArrow");
-		Press(F<UISprite>(arrows[CommonNGUIArrowObject.ArrowType.LEFT], "arrowSp"));
+		World.Tap(F<UISprite>(arrows[CommonNGUIArrowObject.ArrowType.LEFT], "arrowSp"));
 		Assert.True(World.Run(() => select.GetIndex() == 4));
-		Press(select.GetSelectButton());
+		World.Tap(select.GetSelectButton());
 		Assert.True(World.Run(() => TitleState() == "TO_ZENSATRA" && World.Screen().Contains("みどりのページへ遷移します")));
 		Assert.False(World.Logged("products.html"));
-		Press(F<CommonNGUIDialog>(F<NGUIConfirmDialog>(title, "zensatraConfirmDialog"), "dialog").GetButton("confirm"));
+		World.Tap(F<CommonNGUIDialog>(F<NGUIConfirmDialog>(title, "zensatraConfirmDialog"), "dialog").GetButton("confirm"));
 		Assert.True(World.Logged("Application.OpenURL: http://www.apps.example/sp/products.html"));
 		Assert.Equal("WAIT", TitleState());
 	}
@@ -316,7 +298,7 @@ public class TitleTests
 		Assert.Equal(debug, Row("　【DEBUG】チケット追加") != null);
 		if (!debug) return;
 		int lives = Lives;
-		Press(F<CommonNGUIButton>(Row("　【DEBUG】チケット追加"), "execButton"));
+		World.Tap(F<CommonNGUIButton>(Row("　【DEBUG】チケット追加"), "execButton"));
 		Assert.True(World.Run(() => Lives == lives + 1));
 	}
 
@@ -327,9 +309,9 @@ public class TitleTests
 	/// <summary>The test's own purchase of an article straight on the server (as if bought on another run).</summary>
 	static void ServerPurchase(int articleId)
 	{
-		Call(ConnectObject.ConnectType.PREPARE_PURCHASE, ("articleid", articleId));
+		World.Send(ConnectObject.ConnectType.PREPARE_PURCHASE, "articleid", articleId);
 		string trid = PurchaseRecordManager.instance.lastTransactionId;
-		Call(ConnectObject.ConnectType.FINISH_PURCHASE, ("recipt", "receipt"), ("articleid", articleId), ("trid", trid));
+		World.Send(ConnectObject.ConnectType.FINISH_PURCHASE, "recipt", "receipt", "articleid", articleId, "trid", trid);
 	}
 
 	[Theory]
@@ -357,7 +339,7 @@ public class TitleTests
 				Assert.True(World.Run(() => records.Get(records.lastTransactionId) != null));
 				var record = records.Get(records.lastTransactionId);
 				// 206: this receipt reached the server already (the test sends it first)
-				if (answer == 206) Call(ConnectObject.ConnectType.FINISH_PURCHASE, ("recipt", "receipt"), ("articleid", record.articleId), ("trid", record.transactionId));
+				if (answer == 206) World.Send(ConnectObject.ConnectType.FINISH_PURCHASE, "recipt", "receipt", "articleid", record.articleId, "trid", record.transactionId);
 				else record.articleId = 2;	// the receipt names another article than the one prepared
 			}
 			Assert.True(World.Run(() => !manager.connecting));

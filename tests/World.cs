@@ -80,27 +80,15 @@ public static class World
 	}
 
 	/// <summary>Runs frames until cond holds, or for at most maxFrames frames and the given seconds of real time (the network is real); false if it never does.</summary>
-	public static bool Run(Func<bool> cond, int maxFrames = int.MaxValue, double seconds = 30)
-	{
-		var clock = Stopwatch.StartNew();
-		for (int i = 0; i < maxFrames && clock.Elapsed.TotalSeconds < seconds; i++)
-		{
-			if (cond()) return true;
-			Host.RunFrame(1f / 30f);
-			if (i % 10 == 9) System.Threading.Thread.Sleep(2);
-		}
-		return cond();
-	}
+	public static bool Run(Func<bool> cond, int maxFrames = int.MaxValue, double seconds = 30) => Peer.Run(cond, seconds, maxFrames);
 
 	public static void Frames(int n) => Run(() => false, n);
 
 	public static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
 
-	public static object Get(object o, string field) =>
-		o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.GetValue(o)
-		?? o.GetType().GetProperty(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.GetValue(o);
+	public static object Get(object o, string field) => Peer.Get(o, field);
 
-	public static string State(MonoBehaviour c) => Get(c, "state")?.ToString();
+	public static string State(MonoBehaviour c) => Peer.State(c);
 
 	/// <summary>The texts of every active label: what the player sees.</summary>
 	public static string Screen() => string.Join("\n", UnityEngine.Object.FindObjectsOfType<UILabel>().Where(l => l.gameObject.activeInHierarchy).Select(l => l.text));
@@ -109,4 +97,22 @@ public static class World
 
 	/// <summary>NGUI's click on a GameObject.</summary>
 	public static void Click(Component c) => UICamera.Notify(c.gameObject, "OnClick", null);
+
+	/// <summary>The player's tap, once the widget is shown and takes taps.</summary>
+	public static void Tap(Component c)
+	{
+		Assert.True(Run(() => c.gameObject.activeInHierarchy && c.GetComponent<Collider>()?.enabled != false), "not tappable: " + c.name);
+		Click(c);
+	}
+
+	/// <summary>The test's own request to the game server (fields: key, value, key, value ...), as this device's user, once answered.</summary>
+	public static ConnectObject Send(ConnectObject.ConnectType type, params object[] fields)
+	{
+		var c = ConnectObject.CreateObject();
+		c.Init(type);
+		for (int i = 0; i < fields.Length; i += 2) c.SetTypeFormData((string)fields[i], fields[i + 1]);
+		c.Connect(0);
+		Assert.True(Run(() => c.isDone));
+		return c;
+	}
 }

@@ -77,11 +77,12 @@ public static class Peer
 
 	static void Say(string line) { Console.WriteLine(line); Console.Out.Flush(); }
 
-	/// <summary>Runs frames (unpaced) until cond holds; false if it never does within the given real seconds or the time limit.</summary>
-	public static bool Run(Func<bool> cond, double seconds = 20)
+	/// <summary>Runs frames (unpaced) until cond holds; false if it never does within the given real seconds and frames, or
+	/// the time limit.</summary>
+	public static bool Run(Func<bool> cond, double seconds = 20, int maxFrames = int.MaxValue)
 	{
 		var watch = Stopwatch.StartNew();
-		for (int i = 0; watch.Elapsed.TotalSeconds < seconds && clock.Elapsed.TotalSeconds < limit; i++)
+		for (int i = 0; i < maxFrames && watch.Elapsed.TotalSeconds < seconds && clock.Elapsed.TotalSeconds < limit; i++)
 		{
 			if (cond()) return true;
 			Host.RunFrame(1f / 30f);
