@@ -76,7 +76,7 @@ public class BootLifeViewer : MonoBehaviour
         dialog.SetClickActionEnable(false);
 
         // LIFEマイナス数
-        var subNum = GlobalData.instance.serverConstantsData.GetUsedTicketNum(GlobalData.instance.gameRoundType);
+        var subNum = GlobalData.instance.serverConstantsData.GetUsedTicketNum(roundType);
 
         // メッセージ
         messageLabel.SetParam(CommonNGUILabel.ParamType.TEXT, String.Format(SUB_VIEW_TEXT,subNum));
