@@ -27,7 +27,7 @@ public class CommonNGUIArrowObject : MonoBehaviour
 	private ArrowType arrowType;				// 矢印のタイプ
 	private Action<ArrowType> onAction;			// タッチした時のコールバック
 	/// <summary>
-	/// Only InitAnimation and StartAnimation read this. When it is false the arrow stays still and
+	/// Only InitAnimation, StartAnimation and ClearAnimation read this. When it is false the arrow stays still and
 	/// animeStartPos keeps its old value.
 	/// </summary>
 	private bool animationFlg;					// アニメーションを行うかどうか
@@ -100,7 +100,10 @@ public class CommonNGUIArrowObject : MonoBehaviour
 		{
 			tween.Clear();
 		}
-		transform.localPosition = animeStartPos;
+		if (animationFlg)
+		{
+			transform.localPosition = animeStartPos;
+		}
 	}
 
 	/// <summary>
