@@ -322,6 +322,7 @@ public class CommonNGUIDialog : MonoBehaviour {
 	public IEnumerator HideCoroutine(float time, System.Action action = null) {
 		// Clears the click action first so the dialog cannot be tapped again while hiding.
 		SetClickAction(null);
+		showFlg = false;
 		Fade(0.0f, time);
 		MyTween tween = MyTween.Add(gameObject, time, 0.0f, MyTween.Loop.ONCE);
 		tween.Scale(Vector3.zero, new MyTween.Easing(MyTween.EaseBackIn));
