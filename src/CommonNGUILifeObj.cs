@@ -96,8 +96,8 @@ public class CommonNGUILifeObj : MonoBehaviour {
 			StartCoroutine(StartWaitOff());
 			break;
 		case State.LIGHT_UP:
-			// Each state runs in its own coroutine and none of them is stopped, so a quick toggle
-			// can leave an earlier coroutine running that will later call ChangeState.
+			// Each state runs in its own coroutine and none of them is stopped; after a quick toggle
+			// an earlier light-up or light-out coroutine moves on only if its state still holds.
 			StartCoroutine(StartLightUp());
 			break;
 		case State.WAIT_ON:
@@ -151,7 +151,9 @@ public class CommonNGUILifeObj : MonoBehaviour {
 		tween = MyTween.Add(onLightPointSp.gameObject, 0.5f, 0.2f, MyTween.Loop.ONCE);
 		tween.FadeUIWidget(ON_LIGHT_POINT_SP_MAX_ALPHA);
 		yield return new WaitForSeconds(1.0f);
-		ChangeState(State.WAIT_ON);
+		if (state == State.LIGHT_UP) {
+			ChangeState(State.WAIT_ON);
+		}
 	}
 	
 	/// <summary>ステート開始(ライトON待ち).</summary>
@@ -177,7 +179,9 @@ public class CommonNGUILifeObj : MonoBehaviour {
 		MyTween lightTween = MyTween.Add(onLightSp.gameObject, 0.15f, 0.0f, MyTween.Loop.ONCE);
 		lightTween.FadeUIWidget(0.0f);
 		yield return new WaitForSeconds(0.8f);
-		ChangeState(State.WAIT_OFF);
+		if (state == State.LIGHT_OUT) {
+			ChangeState(State.WAIT_OFF);
+		}
 	}
 	
 	/// <summary>TweenのCleanフラグをオンにしてスプライトTween削除.</summary>
