@@ -57,8 +57,8 @@ public class CommonNGUILifeViewer : MonoBehaviour {
 		updateFlg = true;
 	
 		foreach( CommonNGUILifeObj lifeObj in lifeObjList ) {
-			// Only the components are destroyed here, not their game objects.
-			Destroy( lifeObj );
+			// The icon game objects are destroyed along with their components.
+			Destroy( lifeObj.gameObject );
 		}
 		
 		lifeObjList.Clear();
