@@ -323,7 +323,14 @@ public class ConnectObject : MonoBehaviour {
 		}
 		else 
 		{
-			ParseResponse(www);
+			try
+			{
+				ParseResponse(www);
+			}
+			catch (Exception)
+			{
+				this.errorFlg = true;
+			}
 
 			// isDone becomes true only on the non-error path. On an error the retry coroutine, or
 			// the final failure branch in ConnectError, is the one that sets it.
@@ -685,17 +692,15 @@ public class ConnectObject : MonoBehaviour {
 							{
 								// Each entry carries its own 1-byte size. The ReadExtraSize after
 								// it realigns to that size even when the entry read was skipped,
-								// and readSize then adds only what the reader consumed.
+								// and readSize then adds that declared size.
 								info.ReadResponceRecordData(responseData, recordBinarySize, ref tmpReadTargetSize, ref readIndex);
 							}
 
 							ReadExtraSize(recordBinarySize, tmpReadTargetSize, ref readIndex);
 							
-							// readSize grows by the bytes the reader consumed, not by
-							// recordBinarySize. A reader that under-reads therefore leaves
-							// readSize lower than the bytes actually skipped, and the final
-							// ReadExtraSize will step back by that amount.
-							readSize += tmpReadTargetSize;
+							// readSize grows by recordBinarySize, matching the bytes the
+							// cursor has moved past after ReadExtraSize.
+							readSize += recordBinarySize;
 						}
 					
 						if (readSize < recordSize)
@@ -731,7 +736,7 @@ public class ConnectObject : MonoBehaviour {
 								
 								ReadExtraSize(recordBinarySize, tmpReadTargetSize, ref readIndex);
 								
-								readSize += tmpReadTargetSize;
+								readSize += recordBinarySize;
 							}
 						}
 
