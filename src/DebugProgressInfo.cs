@@ -167,9 +167,8 @@ public class DebugProgressInfo
             return;
         }
 
-        Regex r = new Regex(sb.ToString());
-        r.Replace("*" + tag, string.Empty);
-        sb = new StringBuilder(r.ToString());
+        Regex r = new Regex("^.*?" + Regex.Escape(tag), RegexOptions.Singleline);
+        sb = new StringBuilder(r.Replace(sb.ToString(), string.Empty, 1));
         this.updateFlg = true;
     }
 
@@ -184,9 +183,8 @@ public class DebugProgressInfo
             return;
         }
 
-        Regex r = new Regex(sb.ToString());
-        r.Replace(tag + "*", string.Empty);
-        sb = new StringBuilder(r.ToString());
+        Regex r = new Regex("^(.*)" + Regex.Escape(tag) + ".*$", RegexOptions.Singleline);
+        sb = new StringBuilder(r.Replace(sb.ToString(), "$1", 1));
         this.updateFlg = true;
     }
 
