@@ -276,10 +276,10 @@ public class DeckCardViewer : MonoBehaviour {
     private void ShuffleDeckCard(System.Random random, int min, int max, int num) {
         for (var i = 0; i < num; i++) {
             int r, q;
-            // Indices are drawn from [min, max - 2]; the slot at max - 1 is never picked, so with
-            // min 0 and max 48 a swap only touches positions 0 to 46.
-            r = min + random.Next(max - min - 1);
-            q =  min + random.Next(max - min - 1);
+            // Indices are drawn from [min, max - 1], so with min 0 and max 48 a swap can touch
+            // positions 0 to 47.
+            r = min + random.Next(max - min);
+            q =  min + random.Next(max - min);
             CardObject buf = cards[r];
             cards[r] = cards[q];
             cards[q] = buf;
@@ -330,9 +330,9 @@ public class DeckCardViewer : MonoBehaviour {
             }
         }
 
-        // Random.Next upper bound is exclusive, so the last pattern in the list for each player is
-        // never chosen.
-        var handIndex = new List<int>(PLAYER_HANS_INDEX[playerType][random.Next(0, PLAYER_HANS_INDEX[playerType].Count-1)]);
+        // Random.Next upper bound is exclusive, so any pattern in the list for each player can be
+        // chosen.
+        var handIndex = new List<int>(PLAYER_HANS_INDEX[playerType][random.Next(0, PLAYER_HANS_INDEX[playerType].Count)]);
         
         //すでに存在するカードの位置と被るときはそのままにする
         var newHandIndex = new List<int>();

@@ -225,16 +225,19 @@ public class RulesTests
 		World.NewDevice();
 		var deck = FullDeck();
 		var start = deck.cards.ToList();
+		var tops = new HashSet<CardObject>();
 		for (int seed = 0; seed < 1500; seed++)
 		{
 			deck.cards.Clear();
 			deck.cards.AddRange(start);
 			deck.ShuffleDeckCard(new System.Random(seed));
+			tops.Add(deck.cards[deck.cards.Count - 1]);		// the first card dealt
 			// The field is dealt the 9th-12th and 21st-24th cards from the top.
 			var field = new[] { 8, 9, 10, 11, 20, 21, 22, 23 }.Select(i => deck.cards[deck.cards.Count - 1 - i]);
 			Assert.True(field.GroupBy(c => c.cardInfo.month).All(grp => grp.Count() < 4), "seed " + seed + ": " + Names(field));
 		}
 		Assert.True(deck.shuffleFlg);
+		Assert.True(tops.Count > 1, "the top card never moves");
 	}
 
 	[Fact]
