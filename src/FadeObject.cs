@@ -94,9 +94,9 @@ public class FadeObject : MonoBehaviour {
 	public static FadeObject CreateObject(GameObject parentObj, bool activeFlg = true)
 	{
 		string resoursesPath = "Prefabs/Common/FadeObject";
-		// The new object takes the parent's local rotation and is then parented, so its world pose
+		// The new object takes the parent's world position and rotation and is then parented, so its world pose
 		// follows the parent.
-		var commonObj = (GameObject)Instantiate(Resources.Load(resoursesPath), Vector3.zero, parentObj.transform.localRotation);
+		var commonObj = (GameObject)Instantiate(Resources.Load(resoursesPath), parentObj.transform.position, parentObj.transform.rotation);
 		commonObj.transform.SetParent(parentObj.transform);
 		commonObj.gameObject.SetActive (activeFlg);
 
