@@ -113,10 +113,10 @@ public class FlagData
 					sb.AppendLine("flagData size:" + flgSize + " readSize:" + readFlgSize);
 				}
 
-				// Advances past bytes beyond the known fields, but readSize only adds readFlgSize,
-				// not the length byte or these skipped bytes.
+				// Advances past bytes beyond the known fields; readSize adds readFlgSize
+				// and these skipped bytes.
 				ConnectObject.ReadExtraSize(flgSize, readFlgSize, ref readIndex);
-				readSize += readFlgSize;
+				readSize += readFlgSize + (readIndex - oldIndex);
 			}
 		}
 
