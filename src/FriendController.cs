@@ -390,7 +390,7 @@ public class FriendController : MonoBehaviour
                 viewTargetUserId = targetUserId;
 
                 // Existing friends open their profile; otherwise the cached user info is needed
-                // for the request dialog, and when it is absent nothing changes state.
+                // for the request dialog, and when it is absent the screen returns to WAIT.
                 FriendData friendData = FriendDataManager.instance.GetFrinedData(targetUserId);
                 if (friendData != null)
                 {
@@ -410,6 +410,8 @@ public class FriendController : MonoBehaviour
                         {
                             DebugProgressInfo.instance.AppendLine("Friend searchDialog battle userInfo null targetUserId:" + targetUserId, true);
                         }
+                        dialogFadeSp.Fade(0f, DIALOG_ANIMETION_TIME);
+                        ChangeState(State.WAIT);
                     }
                 }
               },
@@ -582,9 +584,6 @@ public class FriendController : MonoBehaviour
             yield return null;
         }
 
-        // CheckConnectError returning true here also covers ban, update and maintenance codes, so
-        // the battle-user loop below can still run after the state has already moved to an error
-        // dialog.
         if (CheckConnectError())
         {
 
@@ -1111,9 +1110,8 @@ public class FriendController : MonoBehaviour
 
     /// <summary>
     /// Maps a finished request to true when the caller may go on with its success path. Ban, forced
-    /// update and maintenance leave ret true but switch to a terminal error state, so callers that
-    /// proceed must not overwrite that state. Every other error sets ret false and routes to the
-    /// message dialog, which returns to WAIT.
+    /// update and maintenance set ret false and switch to a terminal error state. Every other error
+    /// sets ret false and routes to the message dialog, which returns to WAIT.
     /// </summary>
     bool CheckConnectError()
     {
@@ -1125,6 +1123,7 @@ public class FriendController : MonoBehaviour
                 case ConnectObject.ResponseCode.ERROR_BAN_ACCOUNT_COMMON:
                 case ConnectObject.ResponseCode.ERROR_BAN_ACCOUNT_ICON:
                 case ConnectObject.ResponseCode.ERROR_BAN_ACCOUNT_NAME:
+                    ret = false;
                     ChangeState(State.ERROR_BAN);
                     break;
                 case ConnectObject.ResponseCode.ERROR_OVER_FRIEND_NUM:
@@ -1163,9 +1162,11 @@ public class FriendController : MonoBehaviour
                     ChangeState(State.MESSAGE_DIALOG);
                     break;
                 case ConnectObject.ResponseCode.ERROR_FORCE_UPDATE:
+                    ret = false;
                     ChangeState(State.ERROR_VERSION_UP);
                     break;
                 case ConnectObject.ResponseCode.ERROR_MAINTENANCE:
+                    ret = false;
                     ChangeState(State.ERROR_MAINTENANCE);
                     break;
                 case ConnectObject.ResponseCode.ERROR_COMMON:
