@@ -134,6 +134,10 @@ public class FriendLobbySelectScrollContainer : MonoBehaviour
 		}
 
 		dicUserIcon.Clear();
+
+		// 行自体もグリッドから外して破棄
+		this.transform.parent = null;
+		Destroy( this.gameObject );
 	}
 
 	// ユーザ毎の状態
