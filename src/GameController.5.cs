@@ -44,8 +44,8 @@ public partial class GameController : Photon.MonoBehaviour, GameInputManager.Inp
                             }
                             else
                             {
-                                // In deck-select there is no fallback card, so card stays null and
-                                // the cardState read below would throw.
+                                // In deck-select the open deck card is used as the fallback card.
+                                card = deckCardViewer.GetOpenCard();
                                 if (Debug.isDebugBuild) Debug.Log("turnTimeLimit error turnState:" + turnState);
                             }
                         }
@@ -53,7 +53,11 @@ public partial class GameController : Photon.MonoBehaviour, GameInputManager.Inp
                         // A card in the deck-open state must be paired with a matching field card;
                         // any other card is played against itself, which puts it on the field with
                         // no capture.
-                        if (card.cardState == CardObject.CardState.CARD_STATE_DECK_OPEN)
+                        if (card == null)
+                        {
+                            if (Debug.isDebugBuild) Debug.Log("turnTimeLimit error card none turnState:" + turnState);
+                        }
+                        else if (card.cardState == CardObject.CardState.CARD_STATE_DECK_OPEN)
                         {
                             List<CardObject> matchingCardList = fieldCardViewer.GetMatchingFieldCardList(card);
                             if (matchingCardList.Count > 0)
