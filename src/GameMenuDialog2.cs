@@ -55,9 +55,8 @@ public class GameMenuDialog2 : MonoBehaviour
 		dialog.GetLabel ("title").transform.localPosition = pos;
 		pos.y -= ((int)TITLE_LABEL_PARAM[CommonNGUILabel.ParamType.HEIGHT] / 2 + MARGIN_SIZE);
 
-		// This loop walks every container, hidden ones too, while the height above counts only
-		// active ones.
-		foreach (GameMenuContainer container in dicContainer.Values) {
+		// This loop walks only the active containers, matching the height counted above.
+		foreach (GameMenuContainer container in containerList) {
 			// containerHeight is an int, so halving truncates; an odd height of 45 moves 22 then
 			// 22, losing one unit per row.
 			pos.y -= container.containerHeight / 2;
