@@ -21,10 +21,10 @@ public class GameResultData {
 	}
 
 	/// <summary>
-	/// The playerType argument is not stored here, so the playerType property keeps its default
-	/// value.
+	/// The playerType argument is stored in the playerType property.
 	/// </summary>
 	public GameResultData(GameController.PlayerType playerType) {
+		this.playerType = playerType;
 		Init ();
 	}
 
