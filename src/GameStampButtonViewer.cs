@@ -42,9 +42,9 @@ public class GameStampButtonViewer : MonoBehaviour {
 	// Unity標準.
 	//=================================================================================
 	private void Update() {
-		// Every frame once the checker has run out, so the bar is re-enabled and whitened again
-		// each time; that stays harmless because SetCoolDown(false) is idempotent.
-		if(timeChecker != null && timeChecker.isTimeOver(true)) {
+		// Once the checker has run out during a cooldown, the bar is re-enabled and whitened a
+		// single time, so later hit or colour changes are not overridden.
+		if(coolDownFlg && timeChecker != null && timeChecker.isTimeOver(true)) {
 			SetCoolDown(false);
 		}
 	}
