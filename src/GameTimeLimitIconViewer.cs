@@ -85,6 +85,8 @@ public class GameTimeLimitIconViewer : MonoBehaviour {
             gameObject.SetActive(true);
 
         execFlg = false;
+        TimeChecker prevChecker = checker;
+        checker = null;
         vibrationFlg = false;
         circleSp.SetColor(Constants.COLOR_CLEAR);
         circleSp.Fade(1, time);
@@ -97,10 +99,12 @@ public class GameTimeLimitIconViewer : MonoBehaviour {
 
         // The timer starts only after the fade-in wait, so the countdown begins once the icon is
         // visible. The timer is reused if one exists.
-        if (checker == null)
+        if (prevChecker == null) {
             checker = TimeChecker.CreateChecker(limitTime);
-        else
-            checker.Set(limitTime);
+        } else {
+            prevChecker.Set(limitTime);
+            checker = prevChecker;
+        }
     }
 
     public IEnumerator Hide(float time = 0.15f) {
