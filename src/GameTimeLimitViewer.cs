@@ -97,6 +97,7 @@ public class GameTimeLimitViewer : MonoBehaviour {
             gameObject.SetActive(true);
 
         execFlg = false;
+        checker = null;
         timeLabel.SetParam(CommonNGUILabel.ParamType.TEXT, string.Format(TIME_LABEL_FORMAT, Mathf.CeilToInt(limitTime)));
         barSp.transform.localScale = Vector3.one;
 
