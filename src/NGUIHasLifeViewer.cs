@@ -107,6 +107,7 @@ public class NGUIHasLifeViewer : MonoBehaviour
 		resultObj.transform.localPosition = prefabPos;
 		resultObj.transform.localRotation = prefabRot;
 		resultObj.transform.localScale = prefabScale;
+		resultObj.SetActive(activeFlg);
 
 		return resultObj.GetComponent<NGUIHasLifeViewer>();
 	}

@@ -207,6 +207,7 @@ public class NGUIShopDialog : MonoBehaviour {
 		resourceObj.transform.localPosition = pos;
 		resourceObj.transform.localRotation = rotate;
 		resourceObj.transform.localScale = scale;
+		resourceObj.SetActive(activeFlg);
 
 		return script;
 	}
