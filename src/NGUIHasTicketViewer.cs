@@ -80,6 +80,7 @@ public class NGUIHasTicketViewer : MonoBehaviour
 		resultObj.transform.localPosition = prefabPos;
 		resultObj.transform.localRotation = prefabRot;
 		resultObj.transform.localScale = prefabScale;
+		resultObj.SetActive(activeFlg);
 
 		return resultObj.GetComponent<NGUIHasTicketViewer>();
 	}
