@@ -115,7 +115,7 @@ public class PhotonGameManager : Photon.MonoBehaviour
 		this.getUserInfoConnector.SetTypeFormData("gamedata_flag",	(int)1);
 		this.getUserInfoConnector.Connect(3);	//通信開始
 
-		while(this.getUserInfoConnector.isDone) {
+		while(!this.getUserInfoConnector.isDone) {
 			yield return new WaitForSeconds(0.1f);	//通信が終了するまで待つ
 		}
 
