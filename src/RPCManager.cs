@@ -29,7 +29,7 @@ public class RPCManager : Photon.MonoBehaviour
 			// Disconnect runs before the object is destroyed, while pcm is still reachable through
 			// the instance.
 			_instance.pcm.Disconnect();
-			PhotonNetwork.Destroy(_instance.gameObject);
+			Destroy(_instance.gameObject);
 			_instance = null;
 		}
 	}

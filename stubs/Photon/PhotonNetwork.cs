@@ -127,11 +127,6 @@ public static class PhotonNetwork
 		return true;
 	}
 
-	public static void Destroy(GameObject targetGo)
-	{
-		UnityEngine.Object.Destroy(targetGo);
-	}
-
 	#region internals used by PhotonPlayer, Room and PhotonView
 
 	internal static PhotonPlayer FindPlayer(int id)
