@@ -365,9 +365,9 @@ public class RankingDataManager
 				// 表示種別
 				if (myData[catedory][type].ContainsKey(viewType))
 				{
-					// The key is kept and only its value is set to null, so a Get after this
+					// The key is removed, so a Get after this
 					// returns null, the same as for a missing key.
-					myData[catedory][type][viewType] = null;
+					myData[catedory][type].Remove(viewType);
 				}
 			}
 		}
@@ -384,7 +384,7 @@ public class RankingDataManager
 				// 表示種別
 				if (listData[catedory][type].ContainsKey(viewType))
 				{
-					listData[catedory][type][viewType] = null;
+					listData[catedory][type].Remove(viewType);
 				}
 			}
 		}
