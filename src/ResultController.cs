@@ -191,11 +191,11 @@ public class ResultController : MonoBehaviour {
 				StartCoroutine(updateDialog.Show(DIALOG_ANIMETION_TIME));
 			}
 			break;
-		// Only the message and next state are set here. No dialog opens in this branch, even
-		// though the message text is filled.
+		// The message and next state are set here, and the message dialog opens.
 		case State.ERROR_CONNECT_COMMON:
 			this.message = "エラーが発生しました。";
 			this.msgNextState = State.WAIT;
+			StartCoroutine(StartShowMessageDialog());
 			break;
 		}
 	}
@@ -369,6 +369,10 @@ public class ResultController : MonoBehaviour {
 			foreach(string userId in targetUserIdLsit){
 				// 名前、アイコンのデータを取得する
 				yield return StartCoroutine(StartConnectGetUserInfo(userId));
+				if(this.state == State.ERROR_CONNECT_VERSION_UP || this.state == State.ERROR_CONNECT_MAINTENANCE || this.state == State.ERROR_CONNECT_BAN) {
+					yield return StartCoroutine(this.connectDialog.Hide(0.5f));
+					yield break;
+				}
 			}
 
 			// スクロール、バー初期化
@@ -389,7 +393,9 @@ public class ResultController : MonoBehaviour {
 			// pending requests sent and received, not just accepted friends.
 			this.friendNumSp.SetNumber(friendList.Count);
 
-			ChangeState(State.WAIT);
+			if(this.state == State.CONNECT_INIT) {
+				ChangeState(State.WAIT);
+			}
 		} else {
 			yield return StartCoroutine(this.connectDialog.Hide(0.5f));
 		}
@@ -398,9 +404,10 @@ public class ResultController : MonoBehaviour {
 	// ユーザ情報ダイアログ表示
 	private IEnumerator StartShowUserInfoDialog() {
 		UserInfoData userInfo = UserInfoData.GetUserInfo(this.targetUserId);
-		// If there is no cached info for the chosen user, the coroutine stops while the state
-		// stays USER_INFO_DIALOG. WAIT is not re-entered, so input stays off.
+		// If there is no cached info for the chosen user, the screen returns to WAIT and the
+		// coroutine stops.
 		if(userInfo == null) {
+			ChangeState(State.WAIT);
 			yield break;
 		}
 
@@ -615,8 +622,9 @@ public class ResultController : MonoBehaviour {
 			yield return null;
 		}
 
-		// The result is ignored here. On an error, the state has already changed, yet
-		// StartConnectInit still goes on with the next user.
+		// The result is ignored here. On an error, the state has already changed; StartConnectInit
+		// stops at a version-up, maintenance or ban state, and after a message dialog it leaves
+		// WAIT to the dialog.
 		CheckConnectError();
 	}
 
