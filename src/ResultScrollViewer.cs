@@ -10,6 +10,7 @@ public class ResultScrollViewer : MonoBehaviour
 {
     private UIScrollView                        uiScrollView;
     private Dictionary<string, ResultScrollContainer>   containers = new Dictionary<string, ResultScrollContainer>();
+    private bool                                isShifted = false;
 
     /// <summary>
     /// Rebuilds the list from scratch: every existing row is destroyed before the new ones are
@@ -44,14 +45,17 @@ public class ResultScrollViewer : MonoBehaviour
 
     private static readonly Vector3 CELL_SIZE = new Vector3( ResultScrollContainer.BG_WIDTH, ResultScrollContainer.BG_HEIGHT, 1 );
     /// <summary>
-    /// Requires Init to have added the UIGrid. Every call moves the viewer down another half cell
-    /// (50), so repeated SetData calls keep shifting it.
+    /// Requires Init to have added the UIGrid. The first call moves the viewer down half a cell
+    /// (50); later calls leave the position as it is.
     /// </summary>
     private void SetReposition()
     {
         UIGrid grid = this.gameObject.GetComponent<UIGrid>();
 		grid.repositionNow = true;
-        this.transform.localPosition = this.transform.localPosition + Vector3.down * CELL_SIZE.y/2;
+        if ( !isShifted ) {
+            this.transform.localPosition = this.transform.localPosition + Vector3.down * CELL_SIZE.y/2;
+            isShifted = true;
+        }
     }
 
     public void Init( UIScrollView uiScrollView )
