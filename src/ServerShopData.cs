@@ -150,6 +150,8 @@ public class ServerShopData
         {
             prevReadIndex = readIndex;
             string startDateStr = Util.ReadByteToString( responseData, ref readIndex );
+            System.DateTime startDateValue;
+            if( System.DateTime.TryParse( startDateStr, out startDateValue ) ) startDate = startDateValue;
             readSize += ( readIndex - prevReadIndex );
             if ( Debug.isDebugBuild )
             {
@@ -162,6 +164,8 @@ public class ServerShopData
         {
             prevReadIndex = readIndex;
             string endDateStr = Util.ReadByteToString( responseData, ref readIndex );
+            System.DateTime endDateValue;
+            if( System.DateTime.TryParse( endDateStr, out endDateValue ) ) endDate = endDateValue;
             readSize += ( readIndex - prevReadIndex );
             if ( Debug.isDebugBuild )
             {
