@@ -186,8 +186,17 @@ public class SoundManager : MonoBehaviour {
 		// at the end of the fade-out.
 		var volume = 1.0f * GetVolumeScaleBGM ();
 		if (sourceBgm != null && sourceBgm.gameObject && sourceBgm.isPlaying) {
-			// While StopBgm is fading out, fadeFlg stays false and the no-fade branch below swaps
-			// the clip at once.
+			// While StopBgm is fading out the same track, the fade-out is cancelled and the track
+			// fades back in.
+			if (bgmFade && sourceBgm.clip == clip) {
+				var fadeTween = sourceBgm.GetComponent<MyTween> ();
+				if (fadeTween != null) fadeTween.Clear ();
+				bgmFade = false;
+				FadeBgm (fadeTime, volume, null);
+				return;
+			}
+			// While StopBgm is fading out another track, fadeFlg stays false and the no-fade
+			// branch below swaps the clip at once.
 			if (!bgmFade) {
 				if (sourceBgm.clip == clip) {
 					// 現在の曲と再生しようとしているクリップが同じならフェードインのみ行う
@@ -216,6 +225,7 @@ public class SoundManager : MonoBehaviour {
 			if (sourceBgm.clip != clip) {
 				var tween = sourceBgm.GetComponent<MyTween> ();
 				if (tween != null) tween.Clear ();
+				bgmFade = false;
 				sourceBgm.Stop ();
 				sourceBgm.clip = clip;
 				sourceBgm.volume = volume;
