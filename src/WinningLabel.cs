@@ -158,7 +158,7 @@ public class WinningLabel : MonoBehaviour
     {
         // Restores the state saved by SetHide; a badge that is not hidden, or that never had data,
         // stays as it is.
-        if (labelType == LabelType.HIDE || prevLabelType == LabelType.NONE) return;
+        if (labelType != LabelType.HIDE || prevLabelType == LabelType.NONE) return;
 
         labelType = prevLabelType;
         // prevLabelType is set to HIDE so a later SetHide and SetShow still go back and forth
