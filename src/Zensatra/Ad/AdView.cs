@@ -200,10 +200,12 @@ public class AdView : MonoBehaviour
 				Debug.Log( www.error );
 			}else{
 				AssetBundle assetBundle = www.assetBundle;
-				CreateBannerImage( assetBundle );
-				// AssetBundleのメモリ解放.
-				// CreateBannerImage()で生成したPrefabが読み込んだAssetBundleを参照しているため、falseで行う.
-				assetBundle.Unload( false );
+				if( assetBundle != null ){
+					CreateBannerImage( assetBundle );
+					// AssetBundleのメモリ解放.
+					// CreateBannerImage()で生成したPrefabが読み込んだAssetBundleを参照しているため、falseで行う.
+					assetBundle.Unload( false );
+				}
 
 				yield return null;
 			}
@@ -214,6 +216,9 @@ public class AdView : MonoBehaviour
 	private void CreateBannerImage( AssetBundle assetBundle )
 	{
 		var objs = assetBundle.LoadAllAssets();
+		if( objs == null || objs.Length == 0 ){
+			return;
+		}
 		// Only the first asset in the bundle is used; if it is not a GameObject, no banner is
 		// created and the load reports failure.
 		UnityEngine.GameObject obj = UnityEngine.Object.Instantiate( objs[ 0 ] ) as GameObject;
