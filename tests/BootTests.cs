@@ -1,4 +1,4 @@
-// Jobs 1-6, 27 and 28: start-up (account, server stops, rejoin, gifts, news, customer code, error log,
+// Start-up (account, server stops, rejoin, gifts, news, customer code, error log,
 // lives), and the rules of ConnectObject.ParseResponse on the stop codes and of lives recovery.
 using System;
 using System.Collections.Generic;
@@ -90,7 +90,7 @@ public class BootTests : IDisposable
 		Assert.Contains(UserData.instance.inheritCode, World.Screen());
 	}
 
-	// Job 2: the BOOT reply stops the start on its dialog, and nothing else is asked of the server.
+	// The BOOT reply stops the start on its dialog, and nothing else is asked of the server.
 	[Theory]
 	[InlineData(901, "CONNECT_ERROR_VERSION_UP", "最新版のアプリに\n更新してください。")]
 	[InlineData(900, "CONNECT_ERROR_MAINTENANCE", "定期メンテナンス中です。")]
@@ -112,7 +112,7 @@ public class BootTests : IDisposable
 		Assert.Empty(Sent("create/top"));
 	}
 
-	// Job 3: the server still holds the user in a room that is gone from Photon: Boot looks for it in
+	// The server still holds the user in a room that is gone from Photon: Boot looks for it in
 	// the lobby, settles it with LEAVE_ROOM (result 4, the last opponent) and goes on to Title.
 	[Fact]
 	public void InterruptedMatchWhoseRoomIsGoneIsSettled()
@@ -133,7 +133,7 @@ public class BootTests : IDisposable
 		Assert.Equal(InRoomData.State.NONE, GlobalData.instance.inRoomData.state);
 	}
 
-	// Job 4: a gift of the BOOT reply is shown, and GET_GIFT with its id goes out once the player closes it.
+	// A gift of the BOOT reply is shown, and GET_GIFT with its id goes out once the player closes it.
 	[Fact]
 	public void GiftIsShownAndReceivedAfterTheDialogCloses()
 	{
@@ -152,7 +152,7 @@ public class BootTests : IDisposable
 		Assert.False(dialog.showFlg);
 	}
 
-	// Job 5: a news item and a notice are shown in turn; their ids go out with READ_NEWS and READ_NOTICE.
+	// A news item and a notice are shown in turn; their ids go out with READ_NEWS and READ_NOTICE.
 	[Fact]
 	public void NewsAndNoticesAreShownThenMarkedRead()
 	{
@@ -175,7 +175,7 @@ public class BootTests : IDisposable
 		Assert.Equal("9", Assert.Single(Sent("trigger/rnotice")).Str("noticeid"));
 	}
 
-	// Job 6: the customer code dialog mails the code, and its button takes the start on to Title.
+	// The customer code dialog mails the code, and its button takes the start on to Title.
 	[Fact]
 	public void CustomerCodeIsMailedAndTheDialogLeadsToTitle()
 	{
@@ -190,7 +190,7 @@ public class BootTests : IDisposable
 		Assert.True(World.Run(() => Application.loadedLevelName == "Title"));
 	}
 
-	// Job 1's stored receipts: one finished at a start is removed from the device's save, so the next
+	// Stored receipts: one finished at a start is removed from the device's save, so the next
 	// start sends it no more and reaches Title.
 	[Fact]
 	public void ReceiptFinishedAtBootIsNotSentAtTheNextStart()
@@ -213,7 +213,7 @@ public class BootTests : IDisposable
 		Assert.Empty(Sent("pc/top"));
 	}
 
-	// Job 27: an error logged before Boot (here after an earlier scene) is sent with SEND_ERROR_LOG by
+	// An error logged before Boot (here after an earlier scene) is sent with SEND_ERROR_LOG by
 	// Boot itself, then cleared.
 	[Fact]
 	public void ErrorLoggedBeforeBootIsSentAtBoot()
@@ -231,7 +231,7 @@ public class BootTests : IDisposable
 		Assert.False(MyBugReporterManager.instance.ExistErrorLog());
 	}
 
-	// Job 28 and the rule of lives recovery: from the reply's last recovery and server time the client
+	// The rule of lives recovery: from the reply's last recovery and server time the client
 	// adds one life per full recovery period (600 s), up to the recovery maximum (5).
 	[Theory]
 	[InlineData(300, 2)]

@@ -1,4 +1,4 @@
-// Jobs 7, 8, 10, 11, 12, 13: the online jobs, and issue 7's meeting of two Photon clients. The other players run in
+// The online jobs, and the meeting of two Photon clients. The other players run in
 // their own processes (tests/Peer: PhotonNetwork holds one client per process); this process is a player too, and
 // uses the peer program's steps (Peer.ToTitle, Peer.CreateOnlineRoom ...) for its own part.
 using System;
@@ -54,7 +54,7 @@ public class OnlineTests
 		return Game();
 	}
 
-	/// <summary>Job 7 and issue 7: a room created in the nationwide lobby is listed to a second client (its own process),
+	/// <summary>A room created in the nationwide lobby is listed to a second client (its own process),
 	/// which joins it; both see each other, the master's seat RPC reaches the other ([PunRPC] OnReceiveRPCChangePlayerState),
 	/// and with both ready the match starts (START_GAME, the opponent saved for the Result scene) and is dealt.</summary>
 	[Fact]
@@ -78,7 +78,7 @@ public class OnlineTests
 		Assert.Contains(peerId, GameBattleSaveData.instance.GetResultViewUserIdList());
 	}
 
-	/// <summary>Job 8: alone in the room, ready plays the one round against the computer, to a yaku or empty hands.</summary>
+	/// <summary>Alone in the room, ready plays the one round against the computer, to a yaku or empty hands.</summary>
 	[Fact]
 	public void AloneInARoomReadyPlaysOneRoundAgainstTheComputer()
 	{
@@ -120,7 +120,7 @@ public class OnlineTests
 		Assert.True(World.Run(() => Peer.State(g) == "GAME_END", 3000));
 	}
 
-	/// <summary>Job 10: the other client creates the passphrase room; this one enters the same phrase and joins that room.</summary>
+	/// <summary>The other client creates the passphrase room; this one enters the same phrase and joins that room.</summary>
 	[Fact]
 	public void PassphraseRoomIsNamedByThePhraseAndTheOtherPlayerJoinsIt()
 	{
@@ -136,7 +136,7 @@ public class OnlineTests
 		Assert.True(World.Run(() => PhotonNetwork.playerList.Length == 2 && other.Saw("players 2"), 100000, 60), other.ToString());
 	}
 
-	/// <summary>Job 11: two other clients play a nationwide match (the master gives its cards away and goes on at each
+	/// <summary>Two other clients play a nationwide match (the master gives its cards away and goes on at each
 	/// yaku, so mostly the other one wins); this third one taps the room in the list mid-round, becomes a spectator with
 	/// the queue banner and has the players' board at every turn. After the match the loser leaves, the winner stays (the
 	/// new master when the master lost), this client is seated as PLAYER2 and the next match is dealt, with no error on
@@ -174,7 +174,7 @@ public class OnlineTests
 		Assert.False(World.Logged("Exception"));
 	}
 
-	/// <summary>Job 12: the other player pushes stamps (its stamp button); they are shown here, unless "show stamps" is off.</summary>
+	/// <summary>The other player pushes stamps (its stamp button); they are shown here, unless "show stamps" is off.</summary>
 	[Theory]
 	[InlineData(true)]
 	[InlineData(false)]
@@ -191,7 +191,7 @@ public class OnlineTests
 		Assert.Equal(on, shown);
 	}
 
-	/// <summary>Job 13: a 3-month passphrase match played out by both sides (this one goes on at each yaku, the other stops);
+	/// <summary>A 3-month passphrase match played out by both sides (this one goes on at each yaku, the other stops);
 	/// whichever loses (the deal decides) is offered the rematch, takes it, and rejoins the same room, where the winner
 	/// stayed. (The online paid retry needs a win streak of 2, i.e. two more whole matches won: not run here.)</summary>
 	[Fact]

@@ -1,4 +1,4 @@
-// The rules the jobs rest on (issue 12, issue 4): the yaku table and the round score, matching and
+// The rules the jobs rest on: the yaku table and the round score, matching and
 // capturing by month, the deal and the shuffle check, the dealer choice, the save CRC check, and a
 // binary reply read by ReadResponce. Cards are written "month-index", e.g. "11-0" is the rain man.
 using System;

@@ -1,4 +1,4 @@
-// Jobs 9 and 14-18: the friend lobby (and its room visibility rule), recent opponents on the Result
+// The friend lobby (and its room visibility rule), recent opponents on the Result
 // screen, friend management, invitations, the ranking and the record view.
 // Other users are made on throwaway devices with the game's own ConnectObject (CREATE_USER, END_GAME);
 // what another user does later (accepting a request) is that user's request sent straight to the server.
@@ -159,7 +159,7 @@ public class SocialTests
 		return ((CommonNGUINumberSprite)World.Get(rows[key], "numSp")).number;
 	}
 
-	// ---------- job 9: friend-only match ----------
+	// ---------- friend-only match ----------
 
 	[Fact]
 	public void FriendLobbyCreatesARoomOnlyItsInvitedFriendsMayJoin()
@@ -204,7 +204,7 @@ public class SocialTests
 		Assert.False(Field(lobby, "noneRoomLabel").gameObject.activeSelf);
 	}
 
-	// ---------- job 14: befriend or block recent opponents ----------
+	// ---------- befriend or block recent opponents ----------
 
 	[Fact]
 	public void ResultScreenRequestsOneOpponentAndBlocksTheOther()
@@ -236,7 +236,7 @@ public class SocialTests
 		Assert.Equal(Constants.BlockState.OWN, FriendDataManager.instance.GetFrinedData(b.id)?.blockState);
 	}
 
-	// ---------- job 15: friend management ----------
+	// ---------- friend management ----------
 
 	[Fact]
 	public void FriendFoundByCodeIsRequestedAcceptedAndRemoved()
@@ -310,7 +310,7 @@ public class SocialTests
 		Request("友達の数が限界数を\n超えています。");
 	}
 
-	// ---------- job 16: invite a friend ----------
+	// ---------- invite a friend ----------
 
 	[Fact]
 	public void InviteDialogSharesThePlayersIdByLineTwitterAndMail()
@@ -328,7 +328,7 @@ public class SocialTests
 		}
 	}
 
-	// ---------- jobs 17 and 18: ranking and records ----------
+	// ---------- ranking and records ----------
 
 	/// <summary>Title → Ranking, category 文 (mon): the rows by user id.</summary>
 	static (RankingController, IDictionary) ToRanking(TitleController title)

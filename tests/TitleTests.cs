@@ -1,5 +1,5 @@
-// Jobs 19-26 and 29 (options, name and icon, inheritance, shop, ad movie, review, banner, other apps,
-// debug tools), then the purchase flow's failure paths against the store stand-in.
+// Options, name and icon, inheritance, shop, ad movie, review, banner, other apps and debug
+// tools, then the purchase flow's failure paths against the store stand-in.
 using System.Collections;
 using System.Linq;
 using UnityEngine;
