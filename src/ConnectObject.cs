@@ -1044,61 +1044,61 @@ public class ConnectObject : MonoBehaviour {
 
 				if (readTargetSize < dataSize)
 				{
-					int tmpReadTargetSize = readIndex;
+					int tmpReadIndex = readIndex;
 
 					//   1 iconState 0:ユーザー不正らしい、1:アイコンあり、2:アイコンなし
 					iconState = Util.ReadByteToByte(responseData, ref readIndex);
 
-					readTargetSize += readIndex - tmpReadTargetSize;
+					readTargetSize += readIndex - tmpReadIndex;
 
 					if (Debug.isDebugBuild)
 					{
-						log.AppendLine("Parse icon iconState:" + iconState + " readSize:" + (readIndex - tmpReadTargetSize));
+						log.AppendLine("Parse icon iconState:" + iconState + " readSize:" + (readIndex - tmpReadIndex));
 					}
 				}
 
 				if (readTargetSize < dataSize)
 				{
-					int tmpReadTargetSize = readIndex;
+					int tmpReadIndex = readIndex;
 
 					//   1 icon_ver
 					iconVer = Util.ReadByteToByte(responseData, ref readIndex);
 
-					readTargetSize += readIndex - tmpReadTargetSize;
+					readTargetSize += readIndex - tmpReadIndex;
 
 					if (Debug.isDebugBuild)
 					{
-						log.AppendLine("Parse icon iconVer:" + iconVer + " readSize:" + (readIndex - tmpReadTargetSize));
+						log.AppendLine("Parse icon iconVer:" + iconVer + " readSize:" + (readIndex - tmpReadIndex));
 					}
 				}
 
 				if (readTargetSize < dataSize)
 				{
-					int tmpReadTargetSize = readIndex;
+					int tmpReadIndex = readIndex;
 
 					//   4 icon_size
 					iconTextSize = Util.ReadByteToInt(responseData, ref readIndex);
 					
-					readTargetSize += readIndex - tmpReadTargetSize;
+					readTargetSize += readIndex - tmpReadIndex;
 
 					if (Debug.isDebugBuild)
 					{
-						log.AppendLine("Parse icon iconSize:" + iconTextSize + " readSize:" + (readIndex - tmpReadTargetSize));
+						log.AppendLine("Parse icon iconSize:" + iconTextSize + " readSize:" + (readIndex - tmpReadIndex));
 					}
 				}
 
 				if (readTargetSize < dataSize)
 				{
-					int tmpReadTargetSize = readIndex;
+					int tmpReadIndex = readIndex;
 
 					//   ? icon text
 					iconData = Util.ReadByteToBytes(responseData, iconTextSize, ref readIndex);
 
-					readTargetSize += readIndex - tmpReadTargetSize;
+					readTargetSize += readIndex - tmpReadIndex;
 
 					if (Debug.isDebugBuild)
 					{
-						log.AppendLine("Parse icon iconData:" + iconData + " readSize:" + (readIndex - tmpReadTargetSize));
+						log.AppendLine("Parse icon iconData:" + iconData + " readSize:" + (readIndex - tmpReadIndex));
 					}
 				}
 

@@ -98,21 +98,21 @@ public class DebugLabel : MonoBehaviour
         string path = "Prefabs/" + "Common/Debug/" + ("DebugLabel");
         // Resources.Load returns null when the prefab is missing at that path, and the cast then
         // fails inside Instantiate.
-        GameObject dupCard = (GameObject)Object.Instantiate(Resources.Load(path), Vector3.zero, parentObj.transform.localRotation);
+        GameObject obj = (GameObject)Object.Instantiate(Resources.Load(path), Vector3.zero, parentObj.transform.localRotation);
 
         //位置調整
-        Vector3 pos = dupCard.transform.localPosition;
-        Quaternion eulerAngles = dupCard.transform.localRotation;
-        Vector3 scale = dupCard.transform.localScale;
+        Vector3 pos = obj.transform.localPosition;
+        Quaternion rot = obj.transform.localRotation;
+        Vector3 scale = obj.transform.localScale;
         // Setting parent keeps world values and alters local ones, so the local position, rotation
         // and scale taken before reparenting are written back afterwards.
-        dupCard.transform.parent = parentObj.transform;
-        dupCard.transform.localPosition = pos;
-        dupCard.transform.localRotation = eulerAngles;
-        dupCard.transform.localScale = scale;
-        dupCard.gameObject.SetActive(activeFlg);
+        obj.transform.parent = parentObj.transform;
+        obj.transform.localPosition = pos;
+        obj.transform.localRotation = rot;
+        obj.transform.localScale = scale;
+        obj.gameObject.SetActive(activeFlg);
 
-        return dupCard.GetComponent<DebugLabel>();
+        return obj.GetComponent<DebugLabel>();
     }
     #endregion
 }

@@ -97,16 +97,16 @@ public class FriendLobbySelectScrollContainer : MonoBehaviour
 
 
 			// ユーザー名
-			CommonNGUILabel ngUserStateLabel = CommonNGUILabel.CreateObject( this.gameObject );
-			ngUserStateLabel.SetParam( CommonNGUILabel.ParamType.COLOR, Color.white );
-			ngUserStateLabel.SetParam( CommonNGUILabel.ParamType.SIZE, 20 );
-			ngUserStateLabel.SetParam( CommonNGUILabel.ParamType.WIDTH, ( int )USER_NAME_TEXT_WIDTH );
-			ngUserStateLabel.SetParam( CommonNGUILabel.ParamType.HEIGHT, ( int )USER_NAME_TEXT_HEIGHT );
-			ngUserStateLabel.SetParam( CommonNGUILabel.ParamType.TEXT, friendData.userName );
-			ngUserStateLabel.SetParam( CommonNGUILabel.ParamType.DEPTH, depth );
-			ngUserStateLabel.SetParam( CommonNGUILabel.ParamType.POS, userIconPos + new Vector3( 0f, USER_NAME_TEXT_POS_Y, 0f ) );
+			CommonNGUILabel ngUserNameLabel = CommonNGUILabel.CreateObject( this.gameObject );
+			ngUserNameLabel.SetParam( CommonNGUILabel.ParamType.COLOR, Color.white );
+			ngUserNameLabel.SetParam( CommonNGUILabel.ParamType.SIZE, 20 );
+			ngUserNameLabel.SetParam( CommonNGUILabel.ParamType.WIDTH, ( int )USER_NAME_TEXT_WIDTH );
+			ngUserNameLabel.SetParam( CommonNGUILabel.ParamType.HEIGHT, ( int )USER_NAME_TEXT_HEIGHT );
+			ngUserNameLabel.SetParam( CommonNGUILabel.ParamType.TEXT, friendData.userName );
+			ngUserNameLabel.SetParam( CommonNGUILabel.ParamType.DEPTH, depth );
+			ngUserNameLabel.SetParam( CommonNGUILabel.ParamType.POS, userIconPos + new Vector3( 0f, USER_NAME_TEXT_POS_Y, 0f ) );
 
-			dicUserName.Add( friendData.userId, ngUserStateLabel );
+			dicUserName.Add( friendData.userId, ngUserNameLabel );
 
 
 			// Each friend starts selected.
@@ -128,9 +128,9 @@ public class FriendLobbySelectScrollContainer : MonoBehaviour
 		}
 
 		// ユーザー名
-		foreach ( CommonNGUILabel ngUserStateLabel in dicUserName.Values )
+		foreach ( CommonNGUILabel ngUserNameLabel in dicUserName.Values )
 		{
-			Destroy( ngUserStateLabel.gameObject );
+			Destroy( ngUserNameLabel.gameObject );
 		}
 
 		dicUserIcon.Clear();

@@ -78,9 +78,9 @@ public class FriendSearchDialog : MonoBehaviour {
     /// <param name="depth"></param>
     /// <returns></returns>
     private int SetInpuDepth(UIInput uiInput, int depth) {
-        Transform tArr = uiInput.transform.FindChild("Background");
-        if(tArr != null) {
-            UISprite sBg = tArr.GetComponent<UISprite>();
+        Transform bgTrans = uiInput.transform.FindChild("Background");
+        if(bgTrans != null) {
+            UISprite sBg = bgTrans.GetComponent<UISprite>();
             sBg.depth = depth++;
         }
         uiInput.label.depth = depth++;
@@ -94,9 +94,9 @@ public class FriendSearchDialog : MonoBehaviour {
     /// <param name="uiInput"></param>
     /// <param name="alpha"></param>
     private void SetInputAlpha(UIInput uiInput, float alpha) {
-        Transform tArr = uiInput.transform.FindChild("Background");
-        if(tArr != null) {
-            UISprite sBg = tArr.GetComponent<UISprite>();
+        Transform bgTrans = uiInput.transform.FindChild("Background");
+        if(bgTrans != null) {
+            UISprite sBg = bgTrans.GetComponent<UISprite>();
             sBg.alpha = alpha;
         }
         uiInput.label.alpha = alpha;
@@ -109,9 +109,9 @@ public class FriendSearchDialog : MonoBehaviour {
     /// <param name="alpha"></param>
     /// <param name="duration"></param>
     private void FadeInput(UIInput uiInput, float alpha, float duration) {
-        Transform tArr = uiInput.transform.FindChild("Background");
-        if(tArr != null) {
-            MyTween tween = MyTween.Add(tArr.gameObject, duration);
+        Transform bgTrans = uiInput.transform.FindChild("Background");
+        if(bgTrans != null) {
+            MyTween tween = MyTween.Add(bgTrans.gameObject, duration);
             tween.FadeUIWidget(alpha);
         }
 

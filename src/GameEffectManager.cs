@@ -279,8 +279,8 @@ public class GameEffectManager : MonoBehaviour
     /// </summary>
     private static GameObject CreateEffectObj(GameObject parentObj, string prefName)
     {
-        string materialPath = "Prefabs/Effects/" + prefName;
-        var resource = Resources.Load(materialPath);
+        string prefabPath = "Prefabs/Effects/" + prefName;
+        var resource = Resources.Load(prefabPath);
         var go = (GameObject)Instantiate(resource, Vector3.zero, parentObj.transform.localRotation);
 
         var pos = go.transform.localPosition;

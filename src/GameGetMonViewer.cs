@@ -38,8 +38,8 @@ public class GameGetMonViewer : GameUserPlayInfoBaseViewer
     /// </summary>
     public static GameGetMonViewer CreateObject(GameObject parentObj, bool active = false)
     {
-        string materialPath = "Prefabs/Game/GameGetMonViewer";
-        var resource = Resources.Load(materialPath);
+        string prefabPath = "Prefabs/Game/GameGetMonViewer";
+        var resource = Resources.Load(prefabPath);
         var go = (GameObject)Instantiate(resource, Vector3.zero, parentObj.transform.localRotation);
 
         var pos = go.transform.localPosition;

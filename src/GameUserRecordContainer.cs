@@ -558,10 +558,10 @@ public class GameUserRecordContainer : MonoBehaviour
     /// <summary>オブジェクトを作成</summary>
     public static GameUserRecordContainer CreateObject(GameObject parentObj , bool active = true)
     {
-        string senceName = "Prefabs/Game/GameUserRecordContainer";
+        string prefabPath = "Prefabs/Game/GameUserRecordContainer";
         // The row is instantiated with the parent's local rotation. Its local transform is saved
         // before parenting and then restored.
-        var obj = (GameObject)Instantiate(Resources.Load(senceName),Vector3.zero,parentObj.transform.localRotation);
+        var obj = (GameObject)Instantiate(Resources.Load(prefabPath),Vector3.zero,parentObj.transform.localRotation);
         Vector3 pos = obj.transform.localPosition;
         Quaternion rotate = obj.transform.localRotation;
         Vector3 scale = obj.transform.localScale;

@@ -89,8 +89,8 @@ public partial class HandCardViewer : MonoBehaviour
         // 領域貼り付け
         cardObj.transform.parent = transform;
 
-        Vector3 scaleVameObj = Vector3.one * CardObject.CARD_SCALES[CardObject.CardScaleType.SCALE_M];
-        cardObj.transform.localScale = scaleVameObj;
+        Vector3 scaleVec = Vector3.one * CardObject.CARD_SCALES[CardObject.CardScaleType.SCALE_M];
+        cardObj.transform.localScale = scaleVec;
 
         if (myPlayerData.isPlayer())
         {
@@ -113,11 +113,11 @@ public partial class HandCardViewer : MonoBehaviour
                 cardObj.ChangeState(CardObject.CardState.CARD_STATE_SELF_HAND);
 
                 bool openHandFlg = true;
-                GamePlayerData myVelurGameOpponentPlayerData = pgm.playerData2;
-                if (myVelurGameOpponentPlayerData != null)
+                GamePlayerData playerData2 = pgm.playerData2;
+                if (playerData2 != null)
                 {
                     GamePlayerData.GetCustomProperties<bool>(
-                        myVelurGameOpponentPlayerData.GetPlayerCustomProperties()
+                        playerData2.GetPlayerCustomProperties()
                         , Constants.PlayerCustomPropertyKey.OPEN_HAND_FLG
                         , ref openHandFlg);
                 }

@@ -152,9 +152,9 @@ public class KoiKoiDialog : MonoBehaviour
 	{
 		// Buttons only show on the player's own decision; for the other side's decision the dialog
 		// is just a waiting message.
-		bool b = type == Type.SELF_KOIKOI;
-		dicButton[ButtonType.AGARI].gameObject.SetActive(b);
-		dicButton[ButtonType.KOIKOI].gameObject.SetActive(b);
+		bool showButtonFlg = type == Type.SELF_KOIKOI;
+		dicButton[ButtonType.AGARI].gameObject.SetActive(showButtonFlg);
+		dicButton[ButtonType.KOIKOI].gameObject.SetActive(showButtonFlg);
 
 		gameObject.SetActive(activeFlg);
 		if (activeFlg)

@@ -60,8 +60,7 @@ public class NGUIShopDialog : MonoBehaviour {
 		//---------------------
 		//<--初期コンテナ場所調整-->
 		//---------------------
-		foreach (var itemKeyValue in dicShopViewContainers.Values) {
-			ShopViewContainer shopViewContainer = itemKeyValue;
+		foreach (ShopViewContainer shopViewContainer in dicShopViewContainers.Values) {
 			//次に設置するPos更新
 			calcPosition.y = calcPosition.y - (35f);
 			shopViewContainer.rootGo.transform.localPosition = calcPosition;

@@ -271,7 +271,7 @@ public class RecordScrollViewer : MonoBehaviour {
 		// Holds the highest play count seen so far for the most-played round mode, not a win
 		// count. It starts at 0, so a mode replaces the current one only if its count is strictly
 		// greater.
-		int maxRoundWinNum = 0;
+		int maxRoundPlayNum = 0;
 
 		int monNum = 0;
 		int MAX_nowChainWinNum = 0;
@@ -311,28 +311,28 @@ public class RecordScrollViewer : MonoBehaviour {
 		lDataValue = data.GetViewData( GameCommonData.Type.ONLINE_PLAY_ROUND_MODE_3 );
 		numRound = lDataValue == null ? 0 : (int) lDataValue;
 
-		if( numRound > maxRoundWinNum )
+		if( numRound > maxRoundPlayNum )
 		{
 			MAX_PlayRoundMode = Constants.RoundType.ROUND_3;
-			maxRoundWinNum = numRound;
+			maxRoundPlayNum = numRound;
 		}
 
 		lDataValue = data.GetViewData( GameCommonData.Type.ONLINE_PLAY_ROUND_MODE_6 );
 		numRound = lDataValue == null ? 0 : (int) lDataValue;
 
-		if( numRound > maxRoundWinNum )
+		if( numRound > maxRoundPlayNum )
 		{
 			MAX_PlayRoundMode = Constants.RoundType.ROUND_6;
-			maxRoundWinNum = numRound;
+			maxRoundPlayNum = numRound;
 		}
 
 		lDataValue = data.GetViewData( GameCommonData.Type.ONLINE_PLAY_ROUND_MODE_12 );
 		numRound = lDataValue == null ? 0 : (int) lDataValue;
 
-		if( numRound > maxRoundWinNum )
+		if( numRound > maxRoundPlayNum )
 		{
 			MAX_PlayRoundMode = Constants.RoundType.ROUND_12;
-			maxRoundWinNum = numRound;
+			maxRoundPlayNum = numRound;
 		}
 
 		// オンライン対戦 (個別 回数、段位、勝率)

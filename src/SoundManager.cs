@@ -122,14 +122,14 @@ public class SoundManager : MonoBehaviour {
 		// its audio sources outlive every scene.
 		get {
 			if (_instance == null) {
-				var prefab = new GameObject {
+				var obj = new GameObject {
 					name = "SoundManager"
 				};
 				// DontDestroyOnLoad must run before AddComponent triggers anything
 				// scene-dependent, otherwise the first scene change would destroy the manager and
 				// the next access would build a second one.
-				DontDestroyOnLoad(prefab);
-				_instance = prefab.AddComponent<SoundManager> ();
+				DontDestroyOnLoad(obj);
+				_instance = obj.AddComponent<SoundManager> ();
 				_instance.Init ();
 			}
 			return _instance;

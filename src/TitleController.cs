@@ -277,9 +277,9 @@ public class TitleController : MonoBehaviour
 		dicBottomButton = new Dictionary<TitleBottomButton.ButtonType, TitleBottomButton>();
 		//春の手紙おかわり
 		TitleBottomButton bottomButton = TitleBottomButton.CreateObject(uiPanelBottom.gameObject);
-		bottomButton.Init(TitleBottomButton.ButtonType.SHOP, (_) =>
+		bottomButton.Init(TitleBottomButton.ButtonType.SHOP, (type) =>
 			{
-				OnButtomButtonClick(_);
+				OnButtomButtonClick(type);
 			});
 		// Bottom buttons start hidden and are only shown after the title animation in
 		// ShowTitleAnime.
@@ -287,33 +287,33 @@ public class TitleController : MonoBehaviour
 		dicBottomButton.Add(TitleBottomButton.ButtonType.SHOP, bottomButton);
 		//友達
 		bottomButton = TitleBottomButton.CreateObject(uiPanelBottom.gameObject);
-		bottomButton.Init(TitleBottomButton.ButtonType.FRIEND, (_) =>
+		bottomButton.Init(TitleBottomButton.ButtonType.FRIEND, (type) =>
 			{
-				OnButtomButtonClick(_);
+				OnButtomButtonClick(type);
 			});
 		bottomButton.gameObject.SetActive(false);
 		dicBottomButton.Add(TitleBottomButton.ButtonType.FRIEND, bottomButton);
 		//戦績
 		bottomButton = TitleBottomButton.CreateObject(uiPanelBottom.gameObject);
-		bottomButton.Init(TitleBottomButton.ButtonType.RECORD, (_) =>
+		bottomButton.Init(TitleBottomButton.ButtonType.RECORD, (type) =>
 			{
-				OnButtomButtonClick(_);
+				OnButtomButtonClick(type);
 			});
 		bottomButton.gameObject.SetActive(false);
 		dicBottomButton.Add(TitleBottomButton.ButtonType.RECORD, bottomButton);
 		//オプション
 		bottomButton = TitleBottomButton.CreateObject(uiPanelBottom.gameObject);
-		bottomButton.Init(TitleBottomButton.ButtonType.OPTION, (_) =>
+		bottomButton.Init(TitleBottomButton.ButtonType.OPTION, (type) =>
 			{
-				OnButtomButtonClick(_);
+				OnButtomButtonClick(type);
 			});
 		bottomButton.gameObject.SetActive(false);
 		dicBottomButton.Add(TitleBottomButton.ButtonType.OPTION, bottomButton);
 		//ランキング
 		bottomButton = TitleBottomButton.CreateObject(uiPanelBottom.gameObject);
-		bottomButton.Init(TitleBottomButton.ButtonType.RANKING, (_) =>
+		bottomButton.Init(TitleBottomButton.ButtonType.RANKING, (type) =>
 			{
-				OnButtomButtonClick(_);
+				OnButtomButtonClick(type);
 			});
 		bottomButton.gameObject.SetActive(false);
 		dicBottomButton.Add(TitleBottomButton.ButtonType.RANKING, bottomButton);
@@ -1135,9 +1135,9 @@ public class TitleController : MonoBehaviour
 		}
 		if(dicBottomButton != null)
 		{
-			foreach(TitleBottomButton _ in dicBottomButton.Values)
+			foreach(TitleBottomButton bottomButton in dicBottomButton.Values)
 			{
-				_.SetClickActionEnable(enable);
+				bottomButton.SetClickActionEnable(enable);
 			}
 		}
 		if(presentButton != null)

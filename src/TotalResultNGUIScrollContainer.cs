@@ -37,8 +37,8 @@ public class TotalResultNGUIScrollContainer : MonoBehaviour
 	{
 		// Assumes the prefab carries a UIDragScrollView, so that dragging the row scrolls the
 		// shared view.
-		var container = gameObject.GetComponent<UIDragScrollView>();
-		container.scrollView = uiScrollView;
+		var dragScrollView = gameObject.GetComponent<UIDragScrollView>();
+		dragScrollView.scrollView = uiScrollView;
 
 		myPointNumSp = CommonNGUINumberSprite.CreateObject( rootObj, true );
 		myPointNumSp.Init( 0, UIWidget.Pivot.Center, "UI" );

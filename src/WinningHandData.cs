@@ -394,8 +394,8 @@ public class WinningHandData
 				{
 					List<CardObject> reachAoTanwinningCardList = new List<CardObject>( aoTanList );
 					reachAoTanwinningCardList.AddRange( nutralTanList );
-					WinningHandData reachAkaTanWinningData = new WinningHandData( WinningHandType.AO_TAN, reachAoTanwinningCardList, true );
-					resultWinningHandDataList.Add( reachAkaTanWinningData );
+					WinningHandData reachAoTanWinningData = new WinningHandData( WinningHandType.AO_TAN, reachAoTanwinningCardList, true );
+					resultWinningHandDataList.Add( reachAoTanWinningData );
 				}
 			}
 		}
@@ -415,8 +415,8 @@ public class WinningHandData
 			{
 				List<CardObject> reachAoTanwinningCardList = new List<CardObject>( aoTanList );
 				reachAoTanwinningCardList.AddRange( nutralTanList );
-				WinningHandData reachAkaTanWinningData = new WinningHandData( WinningHandType.AO_TAN, reachAoTanwinningCardList, true );
-				resultWinningHandDataList.Add( reachAkaTanWinningData );
+				WinningHandData reachAoTanWinningData = new WinningHandData( WinningHandType.AO_TAN, reachAoTanwinningCardList, true );
+				resultWinningHandDataList.Add( reachAoTanWinningData );
 			}
 		}
 

@@ -11,7 +11,7 @@ public class TitleTests
 
 	// ---- helpers ----
 
-	static T F<T>(object o, string field) => (T)World.Get(o, field);
+	static T Field<T>(object o, string field) => (T)World.Get(o, field);
 
 	static TitleController title;
 
@@ -39,7 +39,7 @@ public class TitleTests
 	{
 		Boot(debug);
 		for (int i = 0; i < loseLives; i++) World.Send(ConnectObject.ConnectType.DEBUG_DELETE_TICKET);
-		World.Tap(F<CommonNGUIButton>(World.Find<NGUIInheritCodeDialog>(), "backButton"));
+		World.Tap(Field<CommonNGUIButton>(World.Find<NGUIInheritCodeDialog>(), "backButton"));
 		Assert.True(World.Run(() => Application.loadedLevelName == "Title" && (title = World.Find<TitleController>()) != null
 			&& TitleState() != "INIT" && TitleState() != "CONNECT_LOG"));
 		return title;
@@ -47,7 +47,7 @@ public class TitleTests
 
 	static void TitleBottom(TitleBottomButton.ButtonType type)
 	{
-		var buttons = F<IDictionary>(title, "dicBottomButton");
+		var buttons = Field<IDictionary>(title, "dicBottomButton");
 		World.Tap((TitleBottomButton)buttons[type]);
 	}
 
@@ -75,7 +75,7 @@ public class TitleTests
 
 	/// <summary>The option row whose title is shown as text.</summary>
 	static OptionListBaseContainer Row(string text) =>
-		UnityEngine.Object.FindObjectsOfType<OptionListBaseContainer>().FirstOrDefault(c => F<CommonNGUILabel>(c, "titleLabel")?.textLabel.text == text);
+		UnityEngine.Object.FindObjectsOfType<OptionListBaseContainer>().FirstOrDefault(c => Field<CommonNGUILabel>(c, "titleLabel")?.textLabel.text == text);
 
 	/// <summary>As in a fresh release process: no debug rows left in the static option menu by an earlier debug-build test.</summary>
 	static void ReleaseOptionMenu()
@@ -83,7 +83,7 @@ public class TitleTests
 		var flags = System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic;
 		typeof(OptionListScrollViewer).GetField("debugAddFlg", flags).SetValue(null, false);
 		var menu = (IList)typeof(OptionListScrollViewer).GetField("CONTAINER_DATA", flags).GetValue(null);
-		foreach (var row in menu.Cast<object>().Where(r => !F<IDictionary>(r, "dicParam").Contains(OptionListBaseContainer.BaseParamKey.HELP_INDEX)).ToList())
+		foreach (var row in menu.Cast<object>().Where(r => !Field<IDictionary>(r, "dicParam").Contains(OptionListBaseContainer.BaseParamKey.HELP_INDEX)).ToList())
 			menu.Remove(row);
 	}
 
@@ -96,9 +96,9 @@ public class TitleTests
 	{
 		ToOption();
 		Assert.True((bool)OptionData.instance.GetOptionParam(OptionData.OptionType.VIBRATION));
-		World.Tap(F<CommonNGUIButton>(Row("振動"), "offClickButton"));
-		World.Tap(F<CommonNGUIButton>(Row("手札の公開"), "offClickButton"));
-		World.Tap(F<CommonNGUIButton>(Row("お問い合わせ"), "execButton"));
+		World.Tap(Field<CommonNGUIButton>(Row("振動"), "offClickButton"));
+		World.Tap(Field<CommonNGUIButton>(Row("手札の公開"), "offClickButton"));
+		World.Tap(Field<CommonNGUIButton>(Row("お問い合わせ"), "execButton"));
 		Assert.True(World.Logged("Application.OpenURL: mailto:support@game.example"));
 
 		Relaunch();		// reads OPTION_DATA again
@@ -142,7 +142,7 @@ public class TitleTests
 			Assert.True(World.Run(() => TitleState() == "VIEW_MESSAGE" && World.Screen().Contains(message)), message);
 			Assert.Equal(name, UserData.instance.userInfo.userName);
 			Assert.Equal(name, input.value);
-			World.Tap(F<CommonNGUIDialog>(title, "messageDialog"));
+			World.Tap(Field<CommonNGUIDialog>(title, "messageDialog"));
 			Assert.True(World.Run(() => TitleState() == "WAIT"));
 		}
 
@@ -160,12 +160,12 @@ public class TitleTests
 		var icon = World.Find<NGUISetUserIcon>();
 		int iconVer = UserData.instance.userInfo.iconVer;
 		World.Tap(icon);
-		World.Tap(F<CommonNGUIDialog>(icon, "warningDialog").GetButton("confirm"));
-		var message = F<CommonNGUIDialog>(icon, "messageDialog");
+		World.Tap(Field<CommonNGUIDialog>(icon, "warningDialog").GetButton("confirm"));
+		var message = Field<CommonNGUIDialog>(icon, "messageDialog");
 		Assert.True(World.Run(() => message.gameObject.activeInHierarchy && World.Screen().Contains("画像の選択が行えない場合には")));
 		World.Tap(message);
 		Assert.True(World.Run(() => icon.GetComponent<Collider>().enabled));
-		Assert.Equal(ConnectObject.ResponseCode.ERROR_NONE_DEFINED, F<ConnectObject>(icon, "connector").responseCode);
+		Assert.Equal(ConnectObject.ResponseCode.ERROR_NONE_DEFINED, Field<ConnectObject>(icon, "connector").responseCode);
 		Assert.Equal(iconVer, UserData.instance.userInfo.iconVer);
 	}
 
@@ -173,11 +173,11 @@ public class TitleTests
 	static void EnterInheritCode(string code)
 	{
 		ToOption();
-		World.Tap(F<CommonNGUIButton>(Row("引き継ぎ"), "execButton"));
-		World.Tap(F<CommonNGUIButton>(World.Find<NGUIInheritSelectDialog>(), "inputButton"));
+		World.Tap(Field<CommonNGUIButton>(Row("引き継ぎ"), "execButton"));
+		World.Tap(Field<CommonNGUIButton>(World.Find<NGUIInheritSelectDialog>(), "inputButton"));
 		var dialog = World.Find<NGUIInheritInputDialog>();
-		F<UIInput>(dialog, "uiInput").value = code;
-		World.Tap(F<CommonNGUIButton>(dialog, "execButton"));
+		Field<UIInput>(dialog, "uiInput").value = code;
+		World.Tap(Field<CommonNGUIButton>(dialog, "execButton"));
 	}
 
 	[Fact]
@@ -217,10 +217,10 @@ public class TitleTests
 		Assert.True(World.Run(() => TitleState() == "WAIT"));
 		TitleBottom(TitleBottomButton.ButtonType.SHOP);
 		var shop = World.Find<NGUIShopDialog>();
-		var rows = F<IDictionary>(shop, "dicShopViewContainers").Values.Cast<object>().ToList();
-		Assert.Equal(new[] { "jp.zensatra.hfvs.life03", "jp.zensatra.hfvs.life15", "jp.zensatra.hfvs.life30" }, rows.Select(r => F<ServerShopData>(r, "shopData").productCode));
+		var rows = Field<IDictionary>(shop, "dicShopViewContainers").Values.Cast<object>().ToList();
+		Assert.Equal(new[] { "jp.zensatra.hfvs.life03", "jp.zensatra.hfvs.life15", "jp.zensatra.hfvs.life30" }, rows.Select(r => Field<ServerShopData>(r, "shopData").productCode));
 		int lives = Lives;
-		World.Tap(F<CommonNGUIButton>(rows[0], "buyButton"));
+		World.Tap(Field<CommonNGUIButton>(rows[0], "buyButton"));
 		Assert.True(World.Run(() => TitleState() == "VIEW_MESSAGE" && World.Screen().Contains(STORE_FAIL)));
 		Assert.NotEmpty(PurchaseRecordManager.instance.lastTransactionId);
 		Assert.Equal(lives, Lives);
@@ -232,9 +232,9 @@ public class TitleTests
 		ToTitle(loseLives: 1);
 		Assert.True(World.Run(() => TitleState() == "WAIT"));
 		int lives = Lives;
-		World.Tap(F<CommonNGUIButton>(title, "presentButton"));
+		World.Tap(Field<CommonNGUIButton>(title, "presentButton"));
 		var dialog = World.Find<TitleAdMovieDialog>();
-		World.Tap(F<CommonNGUIButton>(dialog, "viewButton"));
+		World.Tap(Field<CommonNGUIButton>(dialog, "viewButton"));
 		Assert.True(World.Run(() => World.Screen().Contains("ライフを1個付与しました。")));
 		Assert.Equal(lives + 1, Lives);
 	}
@@ -245,7 +245,7 @@ public class TitleTests
 		ToTitle(loseLives: 3);
 		Assert.Equal("VIEW_REVIEW", TitleState());
 		int lives = Lives;
-		World.Tap(F<CommonNGUIButton>(World.Find<TitleReviewDialog>(), "confirmButton"));
+		World.Tap(Field<CommonNGUIButton>(World.Find<TitleReviewDialog>(), "confirmButton"));
 		Assert.True(World.Run(() => World.Screen().Contains("ライフを3個付与しました。")));
 		Assert.True(World.Logged("Application.OpenURL: market://"));
 		Assert.Equal(lives + 3, Lives);
@@ -275,15 +275,15 @@ public class TitleTests
 	{
 		ToTitle();
 		Assert.True(World.Run(() => TitleState() == "WAIT"));
-		World.Tap(F<CommonNGUIButton>(title, "startButton"));
-		var select = F<CommonNGUISelectDialog>(title, "selectViewer");
-		var arrows = F<IDictionary>(select, "dicArrow");
-		World.Tap(F<UISprite>(arrows[CommonNGUIArrowObject.ArrowType.LEFT], "arrowSp"));
+		World.Tap(Field<CommonNGUIButton>(title, "startButton"));
+		var select = Field<CommonNGUISelectDialog>(title, "selectViewer");
+		var arrows = Field<IDictionary>(select, "dicArrow");
+		World.Tap(Field<UISprite>(arrows[CommonNGUIArrowObject.ArrowType.LEFT], "arrowSp"));
 		Assert.True(World.Run(() => select.GetIndex() == 4));
 		World.Tap(select.GetSelectButton());
 		Assert.True(World.Run(() => TitleState() == "TO_ZENSATRA" && World.Screen().Contains("みどりのページへ遷移します")));
 		Assert.False(World.Logged("products.html"));
-		World.Tap(F<CommonNGUIDialog>(F<NGUIConfirmDialog>(title, "zensatraConfirmDialog"), "dialog").GetButton("confirm"));
+		World.Tap(Field<CommonNGUIDialog>(Field<NGUIConfirmDialog>(title, "zensatraConfirmDialog"), "dialog").GetButton("confirm"));
 		Assert.True(World.Logged("Application.OpenURL: http://www.apps.example/sp/products.html"));
 		Assert.Equal("WAIT", TitleState());
 	}
@@ -298,7 +298,7 @@ public class TitleTests
 		Assert.Equal(debug, Row("　【DEBUG】チケット追加") != null);
 		if (!debug) return;
 		int lives = Lives;
-		World.Tap(F<CommonNGUIButton>(Row("　【DEBUG】チケット追加"), "execButton"));
+		World.Tap(Field<CommonNGUIButton>(Row("　【DEBUG】チケット追加"), "execButton"));
 		Assert.True(World.Run(() => Lives == lives + 1));
 	}
 

@@ -54,8 +54,8 @@ public class ConnectorGetAdNetwork : Connector
 		// adnetwork
 		if( msgpackData.ContainsKey("adnetwork")){
 			var adInfoList = (List<object>)msgpackData["adnetwork"];
-			foreach(var var in adInfoList){
-				var dic =(Dictionary<string,object>) var;
+			foreach(var adInfoObj in adInfoList){
+				var dic =(Dictionary<string,object>) adInfoObj;
 				var adInfo = GetAdInfo(dic);
 				adInfos.Add(adInfo);
 			}
@@ -70,8 +70,8 @@ public class ConnectorGetAdNetwork : Connector
 		// movie
 		if( msgpackData.ContainsKey("movie")){
 			var movieInfoList = (List<object>)msgpackData["movie"];
-			foreach(var var in movieInfoList){
-				var dic =(Dictionary<string,object>) var;
+			foreach(var movieInfoObj in movieInfoList){
+				var dic =(Dictionary<string,object>) movieInfoObj;
 				var movieInfo = GetMovieInfo(dic);
 				movieInfos.Add(movieInfo);
 			}
@@ -106,8 +106,8 @@ public class ConnectorGetAdNetwork : Connector
 				adInfo.parameter.Add(int.Parse((string)dic["spot_id"]));
 				break;
 		case AdNetwork.Id.Zensatra:
-				foreach(var var in (List<object>) dic["zensatra_ads"]){
-					adInfo.parameter.Add(GetZensatraAdInfo((Dictionary<string,object>) var));
+				foreach(var zensatraAdObj in (List<object>) dic["zensatra_ads"]){
+					adInfo.parameter.Add(GetZensatraAdInfo((Dictionary<string,object>) zensatraAdObj));
 				}
 				break;
 		case AdNetwork.Id.AdMob:
