@@ -156,7 +156,6 @@ public class BootLifeViewer : MonoBehaviour
         obj.transform.localPosition = pos;
         obj.transform.localRotation = rot;
         obj.transform.localScale = scl;
-        var emptyView = obj.AddComponent<BootLifeViewer>();
-        return emptyView;
+        return obj.AddComponent<BootLifeViewer>();
     }
 }

@@ -256,8 +256,7 @@ public class CommonNGUIButton : MonoBehaviour
 		// caption again leaves the sizes as they are.
 		if (textSp.sprite2D == null || !textSp.sprite2D.name.Equals(IMAGE_RES_NAME_MAP[index]))
 		{
-			Sprite sprite = Resources.Load<Sprite>("Sprites/ButtonText/" + IMAGE_RES_NAME_MAP[index]);
-			textSp.sprite2D = sprite;
+			textSp.sprite2D = Resources.Load<Sprite>("Sprites/ButtonText/" + IMAGE_RES_NAME_MAP[index]);
 
 			if (textSp.sprite2D != null)
 			{

@@ -68,14 +68,14 @@ public class CommonNGUILifeTimeViewer : MonoBehaviour {
 			lifeSp.SetImage( LIFE_SP_NAME[1] );
 			
 			// 分
-			int minFirst = (int)(min/10);
-			int minSecond = (int)(min%10);
+			int minFirst = (min/10);
+			int minSecond = (min%10);
 			timeSpList[0].SetImage( string.Format( TIME_SP_NUM_FORMAT, minFirst ) );
 			timeSpList[1].SetImage( string.Format( TIME_SP_NUM_FORMAT, minSecond ) );
 			
 			// 秒
-			int secFirst = (int)(second/10);
-			int secSecond = (int)(second%10);
+			int secFirst = (second/10);
+			int secSecond = (second%10);
 			// Slot 2 is the colon and is never rewritten, so seconds go to slots 3 and 4.
 			timeSpList[3].SetImage( string.Format( TIME_SP_NUM_FORMAT, secFirst ) );
 			timeSpList[4].SetImage( string.Format( TIME_SP_NUM_FORMAT, secSecond ) );
@@ -138,7 +138,7 @@ public class CommonNGUILifeTimeViewer : MonoBehaviour {
 		// Only draws a countdown once a previous recovery time exists; otherwise min -1 hides it.
 		if( UserData.instance.userTicketData.prevRecoverTime > 0 ) {
 			// time is in seconds, e.g. 125 gives min 2 and second 5.
-			int min = (int)time / 60;
+			int min = time / 60;
 			int second = time - min * 60;
 
 			if( Debug.isDebugBuild ) {

@@ -41,9 +41,7 @@ public class CommonNGUILifeViewer : MonoBehaviour {
 			return;
 		}
 		
-		int updateLifeNum = UserData.instance.userTicketData.hasTicketNum;
-		
-		UpdateLight( updateLifeNum );
+		UpdateLight( UserData.instance.userTicketData.hasTicketNum );
 	}
 	
 	private bool CheckCreateAddObj()

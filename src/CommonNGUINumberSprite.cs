@@ -157,9 +157,7 @@ public class CommonNGUINumberSprite : MonoBehaviour {
             return;
         }
 
-        UIWidget.Pivot pivotWork = pivot;
-
-        this.pivot = pivotWork;
+        this.pivot = pivot;
 
         ResetPos();
     }

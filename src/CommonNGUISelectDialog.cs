@@ -311,8 +311,7 @@ public class CommonNGUISelectDialog : MonoBehaviour
         List<SelectData> tmpList = new List<SelectData>();
         foreach (string selectName in selectNameList)
         {
-           SelectData tmpData = new SelectData(selectName);
-            tmpList.Add(tmpData);
+            tmpList.Add(new SelectData(selectName));
         }
         SetSelectList(selectAtlas, tmpList, captionSpName, onSelect, onCancel, startIndex);
     }

@@ -62,11 +62,7 @@ public class GameCpuEasy : GameCpuBase {
 	/// こいこいするかどうか
 	/// </summary>
 	public override bool CheckKoiKoi(List<CardObject> handCards, int totalPoint){
-		bool flg = false;
-
 		// 常にこいこいする
-		flg = CheckKoiKoiAlways();
-
-		return flg;
+		return CheckKoiKoiAlways();
 	}
 }

@@ -71,10 +71,8 @@ public class HanafudaUtil : MonoBehaviour
 	// アトラスのロード
 	public static UIAtlas LoadResourceAtlas( string atlusName )
 	{
-		UIAtlas	retAtlas = null;
 		string atlusPath = "Sprites/Atlas/" + atlusName;
 		// Returns null when no UIAtlas exists under Sprites/Atlas/ with this name.
-		retAtlas = Resources.Load<UIAtlas>( atlusPath );
-		return retAtlas;
+		return Resources.Load<UIAtlas>( atlusPath );
 	}
 }

@@ -89,8 +89,7 @@ public partial class HandCardViewer : MonoBehaviour
         // 領域貼り付け
         cardObj.transform.parent = transform;
 
-        Vector3 scaleVec = Vector3.one * CardObject.CARD_SCALES[CardObject.CardScaleType.SCALE_M];
-        cardObj.transform.localScale = scaleVec;
+        cardObj.transform.localScale = Vector3.one * CardObject.CARD_SCALES[CardObject.CardScaleType.SCALE_M];
 
         if (myPlayerData.isPlayer())
         {

@@ -235,7 +235,7 @@ public class LobbyRoomListContainer : MonoBehaviour {
         // streak 5 in a ROUND_3 room gives "53". Higher streaks list first, and within a streak
         // shorter games come first. Streaks of 10 or more can tie with adjacent values but still
         // sort roughly by streak.
-        base.gameObject.name = (int)((chainNum * 10) + roundValue) + "";
+        base.gameObject.name = ((chainNum * 10) + roundValue) + "";
 	}
 
     /**

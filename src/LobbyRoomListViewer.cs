@@ -110,8 +110,7 @@ public class LobbyRoomListViewer : MonoBehaviour {
 
         foreach (LobbyRoomListContainer container in this.dicContainers.Values) {
             // viewNum is recounted from zero so it always matches the rows active after this call.
-            LobbyTabViewer.TabType ttype = tabType;
-            switch(ttype) {
+            switch(tabType) {
             case LobbyTabViewer.TabType.ALL:
                 container.gameObject.SetActive(true);
                 viewNum++;

@@ -219,8 +219,7 @@ public class NGUIUserIcon : MonoBehaviour {
 	{
 		string path = "Prefabs/Common/NGUIUserIcon";
         // Loads the prefab, which must have an NGUIUserIcon and the serialized sprites set.
-        GameObject obj = Instantiate(Resources.Load(path), Vector3.zero, parentObj.transform.localRotation) as GameObject;
-        GameObject resourceObj = obj;
+        GameObject resourceObj = Instantiate(Resources.Load(path), Vector3.zero, parentObj.transform.localRotation) as GameObject;
 		var script = resourceObj.GetComponent<NGUIUserIcon>();
 		//---------------------
 		//<--transform保持-->

@@ -71,8 +71,7 @@ public class NGUIUserNameInput : MonoBehaviour {
     public static NGUIUserNameInput CreateObject(GameObject parentObj)
     {
         string path = "Prefabs/Common/NGUIUserNameInput";
-        GameObject obj = Instantiate(Resources.Load(path), Vector3.zero, parentObj.transform.localRotation) as GameObject;
-        GameObject resourceObj = obj;
+        GameObject resourceObj = Instantiate(Resources.Load(path), Vector3.zero, parentObj.transform.localRotation) as GameObject;
         var script = resourceObj.GetComponent<NGUIUserNameInput>();
         //---------------------
         //<--transform保持-->

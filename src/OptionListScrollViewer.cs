@@ -746,12 +746,8 @@ public class OptionListScrollViewer : MonoBehaviour {
 				"レビューしました"
 			);
 		} else {
-			// The message is assigned on the next line; the empty initial value is never shown.
-			string dialogMsg = string.Empty;
-
 			// ダイアログ文言.
-			dialogMsg =  "既にレビューした状態です。";
-			OptionController.ShowOptionMsgDialog(dialogMsg);
+			OptionController.ShowOptionMsgDialog("既にレビューした状態です。");
 
 		}
 

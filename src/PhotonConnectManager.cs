@@ -245,8 +245,7 @@ public class PhotonConnectManager : Photon.MonoBehaviour {
         roomOptions.customRoomProperties = properties;
 
         // プロパティ一覧作成
-        List<string> lobbyProperties = CreatePropertiesForLobby(properties);
-        roomOptions.customRoomPropertiesForLobby = lobbyProperties.ToArray();
+        roomOptions.customRoomPropertiesForLobby = CreatePropertiesForLobby(properties).ToArray();
 
         return roomOptions;
     }

@@ -112,7 +112,7 @@ public class PhotonGameManager : Photon.MonoBehaviour
 			this.getUserInfoConnector.SetTypeFormData("iconver",	0);
 		}
 		this.getUserInfoConnector.SetTypeFormData("targetid",		userId);
-		this.getUserInfoConnector.SetTypeFormData("gamedata_flag",	(int)1);
+		this.getUserInfoConnector.SetTypeFormData("gamedata_flag",	1);
 		this.getUserInfoConnector.Connect(3);	//通信開始
 
 		while(!this.getUserInfoConnector.isDone) {
@@ -1054,8 +1054,7 @@ public class PhotonGameManager : Photon.MonoBehaviour
 	//--------------------
 	public static ExitGames.Client.Photon.Hashtable CreateCustomRoomProperties(Constants.RoundType roundType)
 	{
-		ExitGames.Client.Photon.Hashtable	customRoomProperties = new ExitGames.Client.Photon.Hashtable{{Constants.GetCustomPropertyKey(Constants.CustomPropertyKey.ROUND_TYPE), (int)roundType}};
-		return	customRoomProperties;
+		return new ExitGames.Client.Photon.Hashtable{{Constants.GetCustomPropertyKey(Constants.CustomPropertyKey.ROUND_TYPE), (int)roundType}};
 	}
 	
 	public static void InitCustomRoomProperties(ExitGames.Client.Photon.Hashtable cp, bool friendParamClearFlg=true)
@@ -1180,8 +1179,7 @@ public class PhotonGameManager : Photon.MonoBehaviour
 
 	public static TypedLobby GetTypedLobby()		
 	{
-		TypedLobby typedLobby = null;
-		return	typedLobby;
+		return	null;
 	}
 
 	/// <summary>

@@ -202,9 +202,7 @@ public class ResultController : MonoBehaviour {
 
 	// ステートが終わった時に呼ばれる処理
 	private void EndState(State nextState) {
-		State state = this.state;
-
-		switch (state) {
+		switch (this.state) {
 		case State.WAIT:
 			// Leaving WAIT always turns input off again. WAIT is the only state in which the back
 			// button and the list accept clicks.

@@ -546,8 +546,7 @@ public class SoundManager : MonoBehaviour {
 	/// ボリューム設定
 	/// </summary>
 	public void SetVolumeSE() {
-		float scale = GetVolumeScaleSE ();
-		sourceSe.volume = 1.0f * scale;
+		sourceSe.volume = 1.0f * GetVolumeScaleSE ();
 	}
 	/// <summary>
 	/// ボリューム値取得

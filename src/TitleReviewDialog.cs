@@ -72,10 +72,10 @@ public class TitleReviewDialog : MonoBehaviour
         StartCoroutine(connectDialog.Show(0.5f));
 
         connector.Init(ConnectObject.ConnectType.WRITE_REVIEW);
-        connector.SetTypeFormData("trgid", (int)1);
+        connector.SetTypeFormData("trgid", 1);
         // The result code tells the server which button was chosen: 1 on this path, 2 on the
         // cancel path.
-        connector.SetTypeFormData("result", (int)1);
+        connector.SetTypeFormData("result", 1);
         connector.Connect(3);
 
         // Polled once per frame with no timeout here. The flow continues only when the connector
@@ -140,8 +140,8 @@ public class TitleReviewDialog : MonoBehaviour
         StartCoroutine(connectDialog.Show(0.5f));
 
         connector.Init(ConnectObject.ConnectType.WRITE_REVIEW);
-        connector.SetTypeFormData("trgid", (int)1);
-        connector.SetTypeFormData("result", (int)2);
+        connector.SetTypeFormData("trgid", 1);
+        connector.SetTypeFormData("result", 2);
         connector.Connect(3);
 
         while (!connector.isDone)

@@ -160,9 +160,7 @@ public class UserIconCache : SaveBaseMonoBehaviourData
             if( !this.ngReqIconList.Contains( userId ) && !this.reqIconList.Contains(userId) ) this.reqIconList.Add( userId );
         }
 
-        Texture2D img = GetIconSub (userId);
-
-        return img;
+        return GetIconSub (userId);
 	}
 
     /// <summary>

@@ -206,8 +206,7 @@ public class WinningHandData
 		// 光カード
 		if( dicCardList[ CardObject.CardType.CARD_TYPE_KOU ].Count == WINNINGHAND_INFO[ WinningHandType.GO_KOU ].successNum )
 		{
-			var type = WinningHandType.GO_KOU;
-			resultWinningHandDataList.Add( new WinningHandData( type, dicCardList[ CardObject.CardType.CARD_TYPE_KOU ], false ) );
+			resultWinningHandDataList.Add( new WinningHandData( WinningHandType.GO_KOU, dicCardList[ CardObject.CardType.CARD_TYPE_KOU ], false ) );
 		}
 		else if( dicCardList[ CardObject.CardType.CARD_TYPE_KOU ].Count == WINNINGHAND_INFO[ WinningHandType.SHI_KOU ].successNum )
 		{
@@ -221,8 +220,7 @@ public class WinningHandData
 			// 五光リーチ
 			if( reach )
 			{
-				var winningType = WinningHandType.GO_KOU;
-				resultWinningHandDataList.Add( new WinningHandData( winningType, dicCardList[ CardObject.CardType.CARD_TYPE_KOU ], true ) );
+				resultWinningHandDataList.Add( new WinningHandData( WinningHandType.GO_KOU, dicCardList[ CardObject.CardType.CARD_TYPE_KOU ], true ) );
 			}
 		}
 		else if( WINNINGHAND_INFO[ WinningHandType.SAN_KOU ].successNum - 1 <= dicCardList[  CardObject.CardType.CARD_TYPE_KOU ].Count )
@@ -262,8 +260,7 @@ public class WinningHandData
 			else if( reach && dicCardList[ CardObject.CardType.CARD_TYPE_KOU ].Count == WINNINGHAND_INFO[ WinningHandType.AME_SHI_KOU ].successNum - 1 )
 			{
 				// 雨なら雨四光リーチ
-				var type = WinningHandType.AME_SHI_KOU;
-				resultWinningHandDataList.Add( new WinningHandData( type, dicCardList[ CardObject.CardType.CARD_TYPE_KOU ], true ) );
+				resultWinningHandDataList.Add( new WinningHandData( WinningHandType.AME_SHI_KOU, dicCardList[ CardObject.CardType.CARD_TYPE_KOU ], true ) );
 			}
 		}
 		

@@ -16,7 +16,7 @@ namespace UnityEngine.UI
 	public class Graphic : EventSystems.UIBehaviour
 	{
 		public Color color { get; set; } = Color.white;
-		public RectTransform rectTransform => (RectTransform)gameObject.AddComponent<RectTransform>();
+		public RectTransform rectTransform => gameObject.AddComponent<RectTransform>();
 		public virtual void SetNativeSize() { }
 	}
 
