@@ -601,8 +601,7 @@ public class CardObject : MonoBehaviour
 	{
 		foreach ( CardObject card in cards )
 		{
-			// monthIndex == 0 is MonthIndex._1; this is the same test as IsOnomichikaze.
-			if ( card.cardInfo.month == Month._11 && card.cardInfo.monthIndex == 0 )
+			if ( card.cardInfo.month == Month._11 && card.cardInfo.monthIndex == MonthIndex._1 )
 			{
 				return card;
 			}
@@ -617,7 +616,7 @@ public class CardObject : MonoBehaviour
 
 		foreach ( CardObject card in cards )
 		{
-			if ( card.cardInfo.month == Month._11 && card.cardInfo.monthIndex == 0 )
+			if ( card.cardInfo.month == Month._11 && card.cardInfo.monthIndex == MonthIndex._1 )
 			{
 				continue;
 			}
@@ -650,7 +649,7 @@ public class CardObject : MonoBehaviour
 	{
 		foreach ( CardObject card in cards )
 		{
-			if ( card.cardInfo.month == Month._9 && card.cardInfo.monthIndex == 0 )
+			if ( card.cardInfo.month == Month._9 && card.cardInfo.monthIndex == MonthIndex._1 )
 			{
 				return card;
 			}
@@ -665,8 +664,8 @@ public class CardObject : MonoBehaviour
 		
 		foreach ( CardObject card in cards )
 		{
-			if ( (card.cardInfo.month == Month._3 && card.cardInfo.monthIndex == 0)
-			 || (card.cardInfo.month == Month._8 && card.cardInfo.monthIndex == 0) )
+			if ( (card.cardInfo.month == Month._3 && card.cardInfo.monthIndex == MonthIndex._1)
+			 || (card.cardInfo.month == Month._8 && card.cardInfo.monthIndex == MonthIndex._1) )
 			{
 				retList.Add( card );
 			}

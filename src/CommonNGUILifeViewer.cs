@@ -226,7 +226,7 @@ public class CommonNGUILifeViewer : MonoBehaviour {
 		// 位置を合わせる
 		Vector3 pos = Vector3.zero;
 		// Centres the row on x 0: for 5 icons the first sits at -136 and the last at 136.
-		pos.x = -(lifeMax-1)/2f*68f;
+		pos.x = -(lifeMax-1)/2f*CommonNGUILifeObj.SIZE_X;
 		
 		// Existing icons are reused and only missing ones are created, so calling again with a
 		// smaller lifeMax leaves the extra icons in the list.
@@ -243,7 +243,7 @@ public class CommonNGUILifeViewer : MonoBehaviour {
 			}
 			
 			lifeObj.transform.localPosition = pos;
-			pos.x += 68f;
+			pos.x += CommonNGUILifeObj.SIZE_X;
 		}
 		
 		if( lifeNum > lifeMax ) {
@@ -310,10 +310,10 @@ public class CommonNGUILifeViewer : MonoBehaviour {
 				scale = scaleMax;
 			}
 			
-			offsetX = (num-1)/2f * 68f * scale;
+			offsetX = (num-1)/2f * CommonNGUILifeObj.SIZE_X * scale;
 		} else {
 			// 制限あるとき
-			scale = widthMax / (num * 68f);
+			scale = widthMax / (num * CommonNGUILifeObj.SIZE_X);
 			
 			if( scale > scaleMax ) {
 				scale = scaleMax;

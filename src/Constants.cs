@@ -379,10 +379,6 @@ public class Constants
 	/// The PASSWORD mode uses these friend codes too.
 	/// </summary>
 	public const int CONNECT_SEND_ROUND_TYPE_FRIEND_ROUND_6 = 22;
-	/// <summary>
-	/// CONNECT_SEND_ROUND_TYPE lists offline codes as literals 1 to 3. These equal the OFFLINE
-	/// constants above and must be changed together with them.
-	/// </summary>
 	public const int CONNECT_SEND_ROUND_TYPE_FRIEND_ROUND_12 = 23;
 
 	/// <summary>
@@ -391,9 +387,9 @@ public class Constants
 	public static readonly Dictionary<GameMode, Dictionary<RoundType, int>> CONNECT_SEND_ROUND_TYPE = new Dictionary<GameMode, Dictionary<RoundType, int>>
 	{
 		 {GameMode.OFFLINE, new Dictionary<RoundType, int>{
-			 {RoundType.ROUND_3, 1}
-			,{RoundType.ROUND_6, 2}
-			,{RoundType.ROUND_12, 3}
+			 {RoundType.ROUND_3, CONNECT_SEND_ROUND_TYPE_OFFLINE_ROUND_3}
+			,{RoundType.ROUND_6, CONNECT_SEND_ROUND_TYPE_OFFLINE_ROUND_6}
+			,{RoundType.ROUND_12, CONNECT_SEND_ROUND_TYPE_OFFLINE_ROUND_12}
 		}}
 		,{GameMode.ONLINE, new Dictionary<RoundType, int>{
 			 {RoundType.ROUND_3, CONNECT_SEND_ROUND_TYPE_ONLINE_ROUND_3}

@@ -107,9 +107,9 @@ public class FriendProfileDialog : MonoBehaviour
 	
 	//戦績にカウントする試合タイプリスト
 	private List<int> RECORD_TARGET_GAME_TYPE = new List<int>(){
-																	21,
-																	22,
-																	23
+																	Constants.CONNECT_SEND_ROUND_TYPE_FRIEND_ROUND_3,
+																	Constants.CONNECT_SEND_ROUND_TYPE_FRIEND_ROUND_6,
+																	Constants.CONNECT_SEND_ROUND_TYPE_FRIEND_ROUND_12
 																};
 	
 	

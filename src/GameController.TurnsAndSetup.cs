@@ -1040,8 +1040,8 @@ public partial class GameController : Photon.MonoBehaviour, GameInputManager.Inp
         }
 
         commonDialog.SetSize(COMMON_DIALOG_WIDTH, COMMON_DIALOG_HEIGHT);
-        // The dialog hides itself after 2 seconds; its callback then moves the flow to DEAL.
-        commonDialog.SetUpdateHideTimer(2.0f);
+        // The dialog hides itself after PARENT_SELECT_DIALOG_VIEW_TIME; its callback then moves the flow to DEAL.
+        commonDialog.SetUpdateHideTimer(PARENT_SELECT_DIALOG_VIEW_TIME);
 
         yield return StartCoroutine(commonDialog.ShowCoroutine(0.3f, msg, () =>
         {

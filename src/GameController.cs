@@ -420,10 +420,9 @@ public partial class GameController : Photon.MonoBehaviour, GameInputManager.Inp
 				reverseFlg = !reverseFlg;
 			}
 			// The sender rewrites the turn state for the receiver's view: when the two sides see
-			// the turn from opposite seats, MY_TURN and ENEMY_TURN are exchanged. The literal
-			// numbers written here must match the State values that SetSendGameData reads back.
+			// the turn from opposite seats, MY_TURN and ENEMY_TURN are exchanged.
 			if (reverseFlg && (state == State.MY_TURN || state == State.ENEMY_TURN)) {
-				w.Write(state == State.MY_TURN ? 10 : 9);
+				w.Write(state == State.MY_TURN ? (int)State.ENEMY_TURN : (int)State.MY_TURN);
 			} else {
 				w.Write((int)state);
 			}

@@ -91,11 +91,11 @@ public class GameReadyConfirmManager : MonoBehaviour {
 					// Whether the opponent is the computer or a player, the ready button sits in
 					// the same place; only the message changes. When hidden it sits 60 units below
 					// the bottom edge.
-					pos.y = -UIRoot.Height / 2 + (inPosFlg ? IN_POS_Y : -60);
+					pos.y = -UIRoot.Height / 2 + (inPosFlg ? IN_POS_Y : -OUT_POS_Y);
 				}
 				else{
 					pos = RIGHT_BUTTON_POS;
-					pos.y = -UIRoot.Height / 2 + (inPosFlg ? IN_POS_Y : -60);
+					pos.y = -UIRoot.Height / 2 + (inPosFlg ? IN_POS_Y : -OUT_POS_Y);
 				}
 			}
 		}
@@ -117,16 +117,16 @@ public class GameReadyConfirmManager : MonoBehaviour {
 			if(readyOkFlg){
 				// Once ready, only the leave button stays on screen, so it moves to the centre.
 				pos = CENTOR_BUTTON_POS;
-				pos.y = -UIRoot.Height / 2 + (inPosFlg ? IN_POS_Y : -60);
+				pos.y = -UIRoot.Height / 2 + (inPosFlg ? IN_POS_Y : -OUT_POS_Y);
 			}
 			else{
 				if(targetCpuFlg){
 					pos = LEFT_BUTTON_POS;
-					pos.y = -UIRoot.Height / 2 + (inPosFlg ? IN_POS_Y : -60);
+					pos.y = -UIRoot.Height / 2 + (inPosFlg ? IN_POS_Y : -OUT_POS_Y);
 				}
 				else{
 					pos = LEFT_BUTTON_POS;
-					pos.y = -UIRoot.Height / 2 + (inPosFlg ? IN_POS_Y : -60);
+					pos.y = -UIRoot.Height / 2 + (inPosFlg ? IN_POS_Y : -OUT_POS_Y);
 				}
 			}
 		}

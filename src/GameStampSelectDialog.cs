@@ -55,9 +55,8 @@ public class GameStampSelectDialog : MonoBehaviour
             c.transform.localPosition = pos;
 
             lineForIcon++;
-            // Wraps after five icons; this literal has to match ONE_LINE_ICON_NUM or the rows will
-            // not agree with lineNum.
-            if (lineForIcon >= 5)
+            // Wraps after ONE_LINE_ICON_NUM icons, as lineNum counts the rows.
+            if (lineForIcon >= ONE_LINE_ICON_NUM)
             {
                 lineForIcon = 0;
                 pos.y -= (ICON_SIZE + ICON_MARGIN_HEIGHT);

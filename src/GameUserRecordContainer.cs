@@ -330,7 +330,7 @@ public class GameUserRecordContainer : MonoBehaviour
 
         numSp = CommonNGUINumberSprite.CreateObject(this.gameObject);
         numSp.Init(Util.CapValue(val,CAP_DEF),UIWidget.Pivot.Right,atlas);
-        numSp.transform.localPosition = new Vector3(224f,0f,0f);
+        numSp.transform.localPosition = NUM_SP_POS;
         numSp.transform.localScale = Vector3.one * RECORD_VALUE_SCALE;
         numSp.SetColor(Constants.COLOR_CLEAR);
 

@@ -311,10 +311,9 @@ public class GameUserRecordDialog : MonoBehaviour {
 		connectDialog = NGUIConnectDialog.CreateObject (gameObject);
 		connectDialog.Init ();
 
-		// These values match CELL_SIZE. SetReposition uses cellHeight to decide whether the rows
-		// fit.
-		uiGrid.cellWidth = 640f;
-		uiGrid.cellHeight = 70f;
+		// SetReposition uses cellHeight to decide whether the rows fit.
+		uiGrid.cellWidth = CELL_SIZE.x;
+		uiGrid.cellHeight = CELL_SIZE.y;
 
 		string bufCaption = string.Empty;
 		string bufRow = string.Empty;

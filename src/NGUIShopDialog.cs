@@ -62,9 +62,9 @@ public class NGUIShopDialog : MonoBehaviour {
 		//---------------------
 		foreach (ShopViewContainer shopViewContainer in dicShopViewContainers.Values) {
 			//次に設置するPos更新
-			calcPosition.y = calcPosition.y - (35f);
+			calcPosition.y = calcPosition.y - (ShopViewContainer.CONTAINER_HEIGHT / 2f);
 			shopViewContainer.rootGo.transform.localPosition = calcPosition;
-			calcPosition.y -= (35f + CONTAINER_MARGIN);
+			calcPosition.y -= (ShopViewContainer.CONTAINER_HEIGHT / 2f + CONTAINER_MARGIN);
 		}
 
 		//---------------------

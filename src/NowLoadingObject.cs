@@ -30,7 +30,7 @@ public class NowLoadingObject : MonoBehaviour {
 		ringSp = CommonNGUISprite.CreateObject(gameObject, true);
 		ringSp.Init(atlas, "loading");
 		ringSp.transform.localPosition = RING_POS;
-		ringSp.SetColor(new Color(1f, 1f, 1f, 0f));
+		ringSp.SetColor(Constants.COLOR_CLEAR);
 		MyTween tween = MyTween.Add(ringSp.gameObject, 1f, 0f, MyTween.Loop.LOOP);
 		tween.Rotate(Vector3.back * 359f, MyTween.EaseLiner);
 		tween.OnStart += () => ringSp.transform.localEulerAngles = Vector3.zero;

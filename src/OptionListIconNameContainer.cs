@@ -99,7 +99,7 @@ public class OptionListIconNameContainer : OptionListBaseContainer {
         int baseDepth = 0;
 
 		if (bgSp != null) {
-			this.bgSp.height = 100;
+			this.bgSp.height = HEIGHT;
 			this.bgSp.depth = baseDepth++;
 		}
 
@@ -116,8 +116,8 @@ public class OptionListIconNameContainer : OptionListBaseContainer {
             userIcon.gameObject.transform.localPosition = new Vector3(-130, 6, 0);
             userIcon.gameObject.transform.localScale = Vector3.one * 0.65f;
             baseDepth = userIcon.SetDepth(baseDepth);
-            // The icon dialog is set to depth 101 so it draws over the option list rows.
-            userIcon.SetDialogDepth(101);
+            // The icon dialog is set to depth ICON_DIALOG_DEPTH so it draws over the option list rows.
+            userIcon.SetDialogDepth(OptionController.ICON_DIALOG_DEPTH);
 
             userName = NGUIUserNameInput.CreateObject(base.gameObject);
             // Starts from the saved user name; edits are reported through onName, not stored here.

@@ -1205,7 +1205,7 @@ public class PhotonGameManager : Photon.MonoBehaviour
 
 		// マスタークライアントなら「ルーム待機人数」を増やす
 		{
-			if(PhotonNetwork.isMasterClient && PhotonNetwork.room.playerCount >= 2) {
+			if(PhotonNetwork.isMasterClient && PhotonNetwork.room.playerCount >= RANDAM_MUTCHI_MAX_PLAYER_NUM) {
 				if(PhotonNetwork.room.maxPlayers != PhotonGameManager.RANDAM_MUTCHI_MAX_PLAYER_MAX) {
 					PhotonNetwork.room.maxPlayers = PhotonGameManager.RANDAM_MUTCHI_MAX_PLAYER_MAX;
 					

@@ -347,7 +347,7 @@ public class RecordScrollContainer : MonoBehaviour
 
         numSp = CommonNGUINumberSprite.CreateObject(gameObject, true);
         numSp.Init(Util.CapValue(val, CAP_DEF), UIWidget.Pivot.Right, atlas);
-        numSp.transform.localPosition = new Vector3(224, 0, 0);
+        numSp.transform.localPosition = NUM_SP_POS;
         numSp.transform.localScale = Vector3.one * RECORD_VALUE_SCALE;
 
         // アトラス

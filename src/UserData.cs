@@ -270,7 +270,7 @@ public class UserData : SaveBaseData
             );
 
             // NG画像設定状態なら強制的にNGビューのアドバイス画面通過扱いとする（ゲームを一度でもプレイすれば通過扱い）
-            if( this.userInfo.iconState == 11 )
+            if( this.userInfo.iconState == Constants.USER_ICON_STATE_NG )
             {
                 // widthSaveFlg is false because Save() follows right after.
                 SetSaveParam( UserData.SaveType.NG_VIEW_FLG , true , false );

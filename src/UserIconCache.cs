@@ -333,14 +333,14 @@ public class UserIconCache : SaveBaseMonoBehaviourData
             {
                 switch( userInfo.iconState )
                 {
-                case 10:
+                case Constants.USER_ICON_STATE_OK:
                     result = instance.GetIcon(userId);
                     break;
-                case 11:
+                case Constants.USER_ICON_STATE_NG:
                     result = instance.GetBlockIcon();
                     break;
-                case 12:
-                case 1:
+                case Constants.USER_ICON_STATE_SOME_NG:
+                case Constants.USER_ICON_STATE_NONE_CHECK:
                     result = instance.GetIcon(userId);
                     break;
                 default:
@@ -349,13 +349,13 @@ public class UserIconCache : SaveBaseMonoBehaviourData
                 }
             }
             else if (friendData != null) {
-                // Friends and pending requests in either direction may see icons in states 10, 12
-                // and 1.
+                // Friends and pending requests in either direction may see icons in the OK, SOME_NG
+                // and NONE_CHECK states.
                 if (friendData.friendState == Constants.FriendState.OK || friendData.friendState == Constants.FriendState.REQUEST|| friendData.friendState == Constants.FriendState.REQUESTED) {
                     switch (userInfo.iconState) {
-                    case 10:
-                    case 12:
-                    case 1:
+                    case Constants.USER_ICON_STATE_OK:
+                    case Constants.USER_ICON_STATE_SOME_NG:
+                    case Constants.USER_ICON_STATE_NONE_CHECK:
                         result = instance.GetIcon(userId);
                         break;
                     default:
@@ -363,13 +363,13 @@ public class UserIconCache : SaveBaseMonoBehaviourData
                         break;
                     }
                 } else {
-                    // Other users show a fetched icon only in state 10.
+                    // Other users show a fetched icon only in the OK state.
                     switch (userInfo.iconState) {
-                        case 10:
+                        case Constants.USER_ICON_STATE_OK:
                         result = instance.GetIcon (userId);
                         break;
-                    case 11:
-                    case 12:
+                    case Constants.USER_ICON_STATE_NG:
+                    case Constants.USER_ICON_STATE_SOME_NG:
                         result = instance.GetIconSub (userId);
                         break;
                     default:
@@ -380,11 +380,11 @@ public class UserIconCache : SaveBaseMonoBehaviourData
             } else {
                 switch( userInfo.iconState )
                 {
-                case 10:
+                case Constants.USER_ICON_STATE_OK:
                     result = instance.GetIcon(userId);
                     break;
-                case 11:
-                case 12:
+                case Constants.USER_ICON_STATE_NG:
+                case Constants.USER_ICON_STATE_SOME_NG:
                     result = instance.GetIconSub(userId);
                     break;
                 default:

@@ -28,7 +28,7 @@ public class UserInfoData {
     /// <summary>
     /// Only the id and icon fields are set here; every other field keeps the value Init gave it.
     /// </summary>
-    public UserInfoData(string userId, int iconState=1, int iconVer=0) {
+    public UserInfoData(string userId, int iconState=Constants.USER_ICON_STATE_NONE_CHECK, int iconVer=ICON_VER_INIT) {
         Init();
 
         this.userId = userId;
@@ -67,7 +67,7 @@ public class UserInfoData {
         blockState               = 0;
         friendCode               = string.Empty;
         iconFlg                  = false;
-        iconState                = 1;
+        iconState                = Constants.USER_ICON_STATE_NONE_CHECK;
         iconVer                  = ICON_VER_INIT;
         dicUserRecordData        = new Dictionary<int, UserRecordBaseData>();
         getRecordDataFlg         = false;
@@ -85,7 +85,7 @@ public class UserInfoData {
             if ( "-2".Equals( userId ) ) {
                 GameCpuBase gameCpu = GameCpuManager.instance.GetCpu();
 
-                UserInfoData connectUserInfo = new UserInfoData( "-2", 1, UserInfoData.ICON_VER_INIT );
+                UserInfoData connectUserInfo = new UserInfoData( "-2", Constants.USER_ICON_STATE_NONE_CHECK, UserInfoData.ICON_VER_INIT );
                 connectUserInfo.userName = gameCpu.name;
 
                 return connectUserInfo;
