@@ -99,8 +99,6 @@ public class UIImageButton : MonoBehaviour
 /// A text field. Typing is not modelled: value is set in code, and Submit() ends the input.
 public class UIInput : MonoBehaviour
 {
-	public static UIInput current;
-
 	public UILabel label;
 	public List<EventDelegate> onSubmit = new List<EventDelegate>();
 	string mValue = string.Empty;
@@ -111,12 +109,10 @@ public class UIInput : MonoBehaviour
 		set { mValue = value ?? string.Empty; if (label != null) label.text = mValue; }
 	}
 
-	/// Ends the input as the return key would: raises onSubmit with current set to this field.
+	/// Ends the input as the return key would: raises onSubmit.
 	public void Submit()
 	{
-		current = this;
 		EventDelegate.Execute(onSubmit);
-		current = null;
 	}
 }
 

@@ -6,7 +6,6 @@ namespace ExitGames.Client.Photon
 	public class Hashtable : Dictionary<object, object>
 	{
 		public Hashtable() { }
-		public Hashtable(int capacity) : base(capacity) { }
 
 		public new object this[object key]
 		{

@@ -38,7 +38,6 @@ namespace UnityEngine
 			activeSelf0 = value;
 			Host.Refresh(this);
 		}
-		public bool CompareTag(string t) => tag == t;
 
 		internal void Attach(Component c) { c.gameObject0 = this; components.Add(c); }
 
@@ -139,11 +138,6 @@ namespace UnityEngine
 		public void SendMessage(string methodName, object value) => Host.Send(this, methodName, value, true);
 		public void SendMessage(string methodName, object value, SendMessageOptions options) => Host.Send(this, methodName, value, options == SendMessageOptions.RequireReceiver);
 		public void SendMessage(string methodName, SendMessageOptions options) => Host.Send(this, methodName, null, options == SendMessageOptions.RequireReceiver);
-		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			foreach (var t in transform.children.ToArray()) t.gameObject.BroadcastMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
-			Host.Send(this, methodName, value, false);
-		}
 
 		public static GameObject Find(string name)
 		{

@@ -29,7 +29,6 @@ namespace UnityEngine
 		/// <summary>Assets that Resources.LoadAll(path) returns (e.g. the named sprites of a sprite sheet); without them LoadAll returns none.</summary>
 		public static void RegisterAssets(string path, params Object[] assets) => Resources.assets[path] = assets;
 		/// <summary>Holds a mouse button (touch) down or lets it go, for Input.GetMouseButton; Input.mousePosition is set directly.</summary>
-		public static void SetMouseButton(int button, bool down) => Input.buttons[button] = down;
 		public static void Post(Action action) { lock (posted) posted.Enqueue(action); }
 
 		public static int Run(int maxFrames, float deltaTime)
@@ -358,10 +357,5 @@ namespace UnityEngine
 		internal static int frames;
 		public static float time => (float)now;
 		public static float deltaTime { get; internal set; }
-		public static float unscaledTime => (float)now;
-		public static float unscaledDeltaTime => deltaTime;
-		public static float realtimeSinceStartup => (float)now;
-		public static int frameCount => frames;
-		public static float timeScale { get; set; } = 1f;
 	}
 }

@@ -13,8 +13,6 @@ namespace UnityEngine
 		public static bool isDebugBuild { get; set; }
 		public static void Log(object message) => Write(message, LogType.Log, null);
 		public static void Log(object message, Object context) => Log(message);
-		public static void LogWarning(object message) => Write(message, LogType.Warning, null);
-		public static void LogWarning(object message, Object context) => LogWarning(message);
 		public static void LogError(object message) => Write(message, LogType.Error, null);
 		public static void LogError(object message, Object context) => LogError(message);
 		public static void LogException(Exception exception) => Write(exception.GetType().Name + ": " + exception.Message, LogType.Exception, exception.StackTrace);
@@ -44,7 +42,6 @@ namespace UnityEngine
 		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 		public static int targetFrameRate { get; set; } = -1;
 		public static string persistentDataPath { get; set; } = Path.Combine(Path.GetTempPath(), "unity-persistent");
-		public static bool isPlaying => true;
 		public static event LogCallback logMessageReceived;
 		internal static void Raise(string c, string s, LogType t) => logMessageReceived?.Invoke(c, s, t);
 
@@ -112,7 +109,6 @@ namespace UnityEngine
 		protected AndroidJavaObject(string className, bool quiet) { this.className = className; }
 		public AndroidJavaObject(string className, params object[] args) { this.className = className; Debug.Log("AndroidJavaObject " + className); }
 		public void Call(string methodName, params object[] args) => Debug.Log("AndroidJavaObject " + className + "." + methodName);
-		public T Call<T>(string methodName, params object[] args) { Call(methodName, args); return default; }
 		public void CallStatic(string methodName, params object[] args) => Call(methodName, args);
 		public T CallStatic<T>(string methodName, params object[] args) { Call(methodName, args); return default; }
 		public void Dispose() { }
@@ -125,7 +121,6 @@ namespace UnityEngine
 
 	// ---- attributes ----
 	[AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
 	[AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
 	[AttributeUsage(AttributeTargets.Class)]
 	public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } }

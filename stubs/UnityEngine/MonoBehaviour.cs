@@ -20,9 +20,7 @@ namespace UnityEngine
 		public T[] GetComponentsInChildren<T>() => gameObject0.GetComponentsInChildren<T>(false);
 		public T[] GetComponentsInChildren<T>(bool includeInactive) => gameObject0.GetComponentsInChildren<T>(includeInactive);
 		public T GetComponentInParent<T>() => gameObject0.GetComponentInParent<T>();
-		public bool CompareTag(string t) => gameObject0.tag == t;
 		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => gameObject0.SendMessage(methodName, value, options);
-		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => gameObject0.BroadcastMessage(methodName, value, options);
 	}
 
 	public class Behaviour : Component
@@ -33,7 +31,6 @@ namespace UnityEngine
 			get => enabled0;
 			set { if (enabled0 == value) return; enabled0 = value; if (this is MonoBehaviour && gameObject0 != null) Host.RefreshComponent(this); }
 		}
-		public bool isActiveAndEnabled => enabled0 && gameObject0 != null && gameObject0.activeInHierarchy;
 	}
 
 	public class MonoBehaviour : Behaviour
@@ -52,15 +49,10 @@ namespace UnityEngine
 		public void StopCoroutine(string methodName) => Host.StopCoroutines(this, c => c.methodName == methodName);
 		public void StopCoroutine(IEnumerator routine) => Host.StopCoroutines(this, c => c.routine == routine);
 		public void StopCoroutine(Coroutine routine) => Host.StopCoroutines(this, c => c == routine);
-		public void StopAllCoroutines() => Host.StopCoroutines(this, c => true);
 
 		public void Invoke(string methodName, float time) => Host.AddInvoke(this, methodName, time, -1);
 		public void InvokeRepeating(string methodName, float time, float repeatRate) => Host.AddInvoke(this, methodName, time, repeatRate);
-		public void CancelInvoke() => Host.timers.RemoveAll(t => ReferenceEquals(t.owner, this));
-		public void CancelInvoke(string methodName) => Host.timers.RemoveAll(t => ReferenceEquals(t.owner, this) && t.name == methodName);
-		public bool IsInvoking(string methodName) => Host.timers.Exists(t => ReferenceEquals(t.owner, this) && t.name == methodName);
 
-		public static void print(object message) => Debug.Log(message);
 	}
 
 	public class YieldInstruction { }

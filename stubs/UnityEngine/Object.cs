@@ -15,7 +15,6 @@ namespace UnityEngine
 		internal bool destroyed;
 
 		public virtual string name { get => objName; set => objName = value; }
-		public int GetInstanceID() => id;
 
 		internal static bool Alive(Object o) => !ReferenceEquals(o, null) && !o.destroyed;
 		public static implicit operator bool(Object o) => Alive(o);
@@ -38,7 +37,6 @@ namespace UnityEngine
 			Host.timers.Add(new Host.Timer { owner = null, at = at, action = () => Destroy(obj) });
 		}
 		public static void DestroyObject(Object obj) => Destroy(obj);
-		public static void DestroyImmediate(Object obj) => Host.DestroyNow(obj);
 		public static void DontDestroyOnLoad(Object obj)
 		{
 			GameObject go = obj as GameObject ?? (obj as Component)?.gameObject;

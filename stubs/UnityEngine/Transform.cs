@@ -68,15 +68,6 @@ namespace UnityEngine
 		public Transform root => ReferenceEquals(parent0, null) ? this : parent0.root;
 		public int childCount => children.Count;
 		public Transform GetChild(int index) => children[index];
-		public int GetSiblingIndex() => ReferenceEquals(parent0, null) ? 0 : parent0.children.IndexOf(this);
-		public void SetSiblingIndex(int index)
-		{
-			if (ReferenceEquals(parent0, null)) return;
-			var list = parent0.children;
-			list.Remove(this);
-			list.Insert(Mathf.Clamp(index, 0, list.Count), this);
-		}
-		public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
 		public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
 
 		// "a/b" 形式のパスも受け付ける
@@ -101,6 +92,5 @@ namespace UnityEngine
 		public Vector2 anchorMax = new Vector2(0.5f, 0.5f);
 		public Vector2 pivot = new Vector2(0.5f, 0.5f);
 		public Vector2 sizeDelta = new Vector2(100, 100);
-		public Vector2 anchoredPosition;
 	}
 }
