@@ -370,8 +370,7 @@ public class CommonNGUIDialog : MonoBehaviour {
 
 		foreach (CommonNGUISprite sp in dicSp.Values) {
 			if (sp.gameObject.activeSelf) {
-				// Sprites are always set to clear here, not to the given alpha.
-				sp.SetColor(Constants.COLOR_CLEAR);
+				sp.SetColor(new Color(1f, 1f, 1f, alpha));
 			}
 		}
 		

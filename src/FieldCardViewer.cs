@@ -210,9 +210,12 @@ public class FieldCardViewer : MonoBehaviour
     /// <param name="r"></param>
     public void ReadSendData(System.IO.BinaryReader r)
     {
-        // Only the card list is cleared here. The slots still keep their old fieldCard links, so a
-        // received card may end up in a different free slot than the sender used if its slot is
-        // occupied.
+        // Cards still on the field give their slots back first, so each received card goes to the
+        // slot that the sender used.
+        foreach (var cardObj in new List<CardObject>(fieldCards))
+        {
+            RemoveFieldCard(cardObj);
+        }
         fieldCards.Clear();
         int emptyNum = r.ReadInt32();
         for (int i = 0; i < emptyNum; i++)
@@ -242,7 +245,16 @@ public class FieldCardViewer : MonoBehaviour
                 break;
             }
             // あるとは限りません
-            if (null == group) continue;
+            if (null == group)
+            {
+                // Its count and card indices are still read, so the fields after it stay in step.
+                var skipNum = r.ReadInt32();
+                for (int j = 0; j < skipNum; j++)
+                {
+                    r.ReadInt32();
+                }
+                continue;
+            }
 
             dicMonthGroupCardData.Add(monthKey, new List<CardObject>());
 

@@ -413,12 +413,9 @@ public partial class GameController : Photon.MonoBehaviour, GameInputManager.Inp
 			w.Write(pgm.gameTransactionId);
 			GamePlayerData myPlayerData = pgm.myPlayerData;
 			GamePlayerData player1 = pgm.playerData1;
+			// The receiver works out its own perspective, so the data is written from the same side
+			// whoever it is meant for, targetPlayer included.
 			bool reverseFlg = myPlayerData.isPlayer() && myPlayerData.userId == player1.userId;
-			// targetPlayer flips the perspective, so data meant for the other seated player
-			// arrives already seen from their side.
-			if (targetPlayer) {
-				reverseFlg = !reverseFlg;
-			}
 			// The sender rewrites the turn state for the receiver's view: when the two sides see
 			// the turn from opposite seats, MY_TURN and ENEMY_TURN are exchanged.
 			if (reverseFlg && (state == State.MY_TURN || state == State.ENEMY_TURN)) {
@@ -458,8 +455,7 @@ public partial class GameController : Photon.MonoBehaviour, GameInputManager.Inp
 	private void SetSendGameData(string data)
 	{
 		// Reads back exactly the layout written by GetSendGameData. The reader works out its own
-		// reverseFlg and does not use the sender's targetPlayer, so both sides must agree on who
-		// player1 is.
+		// reverseFlg, so both sides must agree on who player1 is.
 		Util.Desirialize(data, (System.IO.BinaryReader r) => {
 			PhotonGameManager pgm = RPCManager.instance.pgm;
 			pgm.gameTransactionId = r.ReadString();

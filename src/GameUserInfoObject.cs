@@ -133,8 +133,6 @@ public class GameUserInfoObject : MonoBehaviour
 	// 表示タイプ別に座標を変更する
 	private void SetPos(Type prevType, int prevIndex)
 	{
-		Vector3 pos = Vector3.zero;
-
 		switch (type)
 		{
 			case Type.MY:
@@ -233,10 +231,6 @@ public class GameUserInfoObject : MonoBehaviour
 				}
 				break;
 		}
-
-		// The transition helpers already set the position and start a tween, so this assignment to
-		// zero wins for the first frame and the tween then moves the icon from there.
-		gameObject.transform.localPosition = pos;
 	}
 
 	/// <summary>非表示→自分の表示</summary>

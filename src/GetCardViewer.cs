@@ -41,6 +41,11 @@ public class GetCardViewer : MonoBehaviour
 
     private void ReadSendData(BinaryReader r)
     {
+        // The received cards replace the ones held, as Init clears them.
+        foreach (List<CardObject> heldList in dicCardList.Values)
+        {
+            heldList.Clear();
+        }
         List<CardObject> cardList = new List<CardObject>();
         int cardNum = r.ReadInt32();
         for (int i = 0; i < cardNum; i++)

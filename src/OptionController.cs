@@ -607,6 +607,8 @@ public class OptionController : MonoBehaviour, OptionEventListner.EventListner
 			yield return null;
 		}
 
+		StartCoroutine(connectDialog.Hide(0.5f));
+
 		// エラーチェック
 		if(!CheckConnectResponseError())
 		{
@@ -614,7 +616,6 @@ public class OptionController : MonoBehaviour, OptionEventListner.EventListner
 				onConnectFinish();
 			}
 			dialogFadeSp.Fade(0.0f, DIALOG_ANIME_TIME);
-			StartCoroutine(connectDialog.Hide(0.5f));
 			// メッセージを表示する
 			if (!string.IsNullOrEmpty(msgDialog.GetMessage())) {
 				ChangeState(State.SHOW_MSG_DIALOG);

@@ -63,7 +63,14 @@ public class OnlineTests
 		var g = CreateRoomAndWait();
 		Assert.True(World.Run(() => World.Screen().Contains("他の参加者を待っています。")));
 		using var other = new Other("join", "ready");
-		Assert.True(World.Run(() => Seated() && other.Saw("seat PLAYER2"), 100000, 60), other.ToString());
+		// The opponent's icon slides in from beyond the right edge of the screen.
+		float enemyX = float.MinValue;
+		Assert.True(World.Run(() => {
+			foreach (var icon in UnityEngine.Object.FindObjectsOfType<GameUserInfoObject>().Where(i => i.GetUserType() == GameUserInfoObject.Type.ENEMY))
+				enemyX = Math.Max(enemyX, icon.transform.localPosition.x);
+			return Seated() && other.Saw("seat PLAYER2") && enemyX > float.MinValue;
+		}, 100000, 60), other.ToString());
+		Assert.True(enemyX > UIRoot.Width / 2, "enemy icon x " + enemyX);
 		Assert.Equal(2, PhotonNetwork.playerList.Length);
 		Assert.True(other.Saw("players 2"));
 		var states = new List<string>();

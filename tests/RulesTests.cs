@@ -172,6 +172,23 @@ public class RulesTests
 		Assert.Equal(captured, Names(Got(g, GameController.PlayerType.MY).dicCardList.Values.SelectMany(l => l)));
 	}
 
+	/// <summary>The board as a watcher is sent it, read by a client that still shows that board: each field card
+	/// keeps its slot, and the captured cards are not doubled.</summary>
+	[Fact]
+	public void BoardReadOverTheSameBoardLeavesEveryCardInPlace()
+	{
+		var g = CpuMatch(Rig("3-2 3-0 3-3 6-2 7-2 8-2 9-2 11-3", "3-1" + MyOthers, "4-0"));
+		g.OnInputEventSelectHandCard(Hand(g, GameController.PlayerType.MY).cards.First(c => Name(c) == "3-1"));
+		World.Frames(15);
+		World.Click((Component)World.Get(World.Get(g, "selectCardActionViewer"), "takeOutButton"));
+		Assert.True(World.Run(() => World.State(g) == "ENEMY_TURN", 600));
+		string Board() => string.Join(" ", ((IEnumerable<object>)World.Get(Field(g), "fieldEmptyDataList")).Select(s => World.Get(s, "fieldCard") is CardObject c ? Name(c) : "-"))
+			+ " / " + Names(Got(g, GameController.PlayerType.MY).dicCardList.Values.SelectMany(l => l));
+		string before = Board();
+		Call(g, "SetSendGameData", Call(g, "GetSendGameData", false));
+		Assert.Equal(before, Board());
+	}
+
 	// ---- the dealer of each round ----
 
 	[Fact]

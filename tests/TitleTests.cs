@@ -1,7 +1,10 @@
 // Options, name and icon, inheritance, shop, ad movie, review, banner, other apps and debug
 // tools, then the purchase flow's failure paths against the store stand-in.
+using System;
 using System.Collections;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using UnityEngine;
 using Xunit;
 
@@ -127,6 +130,25 @@ public class TitleTests
 		Application.LoadLevel("Boot");
 		Assert.True(World.Run(() => Application.loadedLevelName == "Title"));
 		Assert.Equal("太郎", UserData.instance.userInfo.userName);
+	}
+
+	[Fact]
+	public void NameChangeInOptionWithTheServerOutOfReachEndsOnTheErrorAlone()
+	{
+		var option = ToOption();
+		string proxy = Environment.GetEnvironmentVariable("http_proxy");
+		var closed = new TcpListener(IPAddress.Loopback, 0);		// a port that nothing listens on
+		closed.Start();
+		Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + ((IPEndPoint)closed.LocalEndpoint).Port);
+		closed.Stop();
+		try
+		{
+			EnterName("次郎");
+			Assert.True(World.Run(() => World.State(option) == "SHOW_MSG_DIALOG" && World.Screen().Contains("エラーが発生しました。")));
+		}
+		finally { Environment.SetEnvironmentVariable("http_proxy", proxy); }
+		World.Frames(60);
+		Assert.False(Field<NGUIConnectDialog>(option, "connectDialog").gameObject.activeSelf);
 	}
 
 	[Fact]
