@@ -3,8 +3,6 @@
 using System;
 using System.Collections;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using UnityEngine;
 using Xunit;
 
@@ -137,10 +135,7 @@ public class TitleTests
 	{
 		var option = ToOption();
 		string proxy = Environment.GetEnvironmentVariable("http_proxy");
-		var closed = new TcpListener(IPAddress.Loopback, 0);		// a port that nothing listens on
-		closed.Start();
-		Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + ((IPEndPoint)closed.LocalEndpoint).Port);
-		closed.Stop();
+		Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + World.FreePort());		// nothing listens there
 		try
 		{
 			EnterName("次郎");
